@@ -163,6 +163,7 @@ public class Combat : MonoBehaviour
 		PLAYER_MOVE_TO_ENEMY,
 		PLAYER_MOVE_FROM_ENEMY,
 		COMBAT_OVER,
+		ENTRANCE,
 	}
 
 	private bool firstTurn = true;
@@ -286,7 +287,7 @@ public class Combat : MonoBehaviour
 
 							switch (enemy.regenSpeed)
 							{
-								case CombatEnemy.RegenSpeed.Off:
+								case CombatEnemy.RegenSpeed.None:
 									break;
 								case CombatEnemy.RegenSpeed.Slow:
 									regenSpeed = 2f;

@@ -1,0 +1,55 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Counts player stats and unlocks achievements.
+/// </summary>
+public class Stats : MonoBehaviour
+{
+    public enum Stat
+    {
+        PARRY
+    }
+
+    public enum Achievement
+    {
+        DEFEAT_THE_MASTA,
+        FINISH_THE_GAME
+    }
+
+    readonly Dictionary<Stat, int> m_Stats = new Dictionary<Stat, int>();
+    readonly HashSet<Achievement> m_Achievements = new HashSet<Achievement>();
+
+    public void AddStat(Stat stat, int amount)
+    {
+        int value;
+        m_Stats.TryGetValue(stat, out value);
+        m_Stats[stat] = value + amount;
+        Debug.Log("STAT " + stat + " " + m_Stats[stat]);
+    }
+
+    public void AddAchievement(Achievement achievement)
+    {
+        if (m_Achievements.Add(achievement))
+        {
+            Debug.Log("ACHIEVEMENT " + achievement);
+        }
+    }
+
+    /// <summary>
+    /// Name as the story gives it, e.g. play("achievement", "FINISH_THE_GAME").
+    /// </summary>
+    public void AddAchievement(string name)
+    {
+        Achievement achievement;
+        if (Enum.TryParse(name, out achievement))
+        {
+            AddAchievement(achievement);
+        }
+        else
+        {
+            Debug.LogWarning("UNKNOWN ACHIEVEMENT " + name);
+        }
+    }
+}

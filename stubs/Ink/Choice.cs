@@ -1,0 +1,9 @@
+// Stands in for Ink.Runtime.Choice of inkle's ink runtime: a copy of one of inkjs's current choices.
+namespace Ink.Runtime
+{
+    public class Choice
+    {
+        public string text { get; set; }
+        public int index { get; set; }
+    }
+}
