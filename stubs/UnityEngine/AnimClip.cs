@@ -7,7 +7,7 @@ namespace UnityEngine
 {
     public class AnimationClip : Object
     {
-        internal readonly float length;
+        public readonly float length;
         internal readonly bool isLooping;
         internal readonly List<(float time, string function, object parameter)> events = new List<(float, string, object)>();
 

@@ -1,0 +1,54 @@
+// Scene "Title" (build index 0): the Game object, then the title screen: logos, the menu and its
+// focus frame, buttons wired to TitleScreen's handlers.
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static partial class Scenes
+{
+    public static void Title()
+    {
+        var game = GameBuilder.Build();
+
+        var go = Make.Rect("TitleScreen", null, 960, 540).gameObject;
+        var title = go.AddComponent<TitleScreen>();
+        title.settings = game.settings;
+        title.TitleMusic = "event:/music/title";
+        title.m_EnterSound = new[] { "event:/ui/start_game" };
+        Make.Image("Background", go, "title_background");
+
+        // The intro: each logo clip shows its logo while it plays; the last one shows the menu.
+        var activator = go.AddComponent<AnimationActivator>();
+        AnimationClip Logo(string clip, string logo, float length)
+        {
+            activator.targets.Add(Make.Image(logo, go, logo.ToLower(), 0, 0, false).gameObject);
+            var c = Make.Clip(clip, length);
+            c.AddEvent(0, "Activate", logo);
+            c.AddEvent(length, "Deactivate", logo);
+            return c;
+        }
+        title.DevLogoAnimation = Logo("devLogo", "DevLogo", 0.5f);
+        title.HumbleLogoAnimation = Logo("humbleLogo", "HumbleLogo", 0.5f);
+        title.TrainRideAnimation = Logo("trainRide", "TrainRide", 1f);
+        var gameLogo = Make.Clip("gameLogo", 0.5f);
+        gameLogo.AddEvent(0, "Activate", "GameLogo");
+        gameLogo.AddEvent(gameLogo.length, "Activate", "MenuContents");
+        title.GameLogoAnimations = new List<AnimationClip> { gameLogo };
+        title.m_Animation = Make.Anim(go, title.DevLogoAnimation, title.HumbleLogoAnimation, title.TrainRideAnimation, gameLogo);
+        activator.targets.Add(Make.Image("GameLogo", go, "game_logo", 0, 200, false).gameObject);
+
+        title.MenuContents = Make.Rect("MenuContents", go, 0, -150, false);
+        var menu = title.MenuContents.gameObject;
+        activator.targets.Add(menu);
+        title.ButtonNewGame = Make.Button("NewGame", menu, "NEW GAME", 0, 0, () => title.OnNewGameClicked(false));
+        title.ButtonContinue = Make.Button("Continue", menu, "CONTINUE", 0, -60, title.OnContinueClicked);
+        title.ButtonNewGamePlus = Make.Button("NewGamePlus", menu, "NEW GAME+", 0, -120, () => title.OnNewGameClicked(true));
+        var options = Make.Button("Options", menu, "OPTIONS", 0, -180, title.OnOptionsClicked);
+        var quit = Make.Button("Quit", menu, "QUIT", 0, -240, title.OnQuitClicked);
+        menu.AddComponent<MenuNavigation>().items.AddRange(new Selectable[] { title.ButtonNewGame, title.ButtonContinue, title.ButtonNewGamePlus, options, quit });
+
+        title.Focus = Make.Image("Focus", go, "focus_frame", 0, 0, false).rectTransform;
+        title.FocusWider = Make.Image("FocusWider", go, "focus_frame_wide", 0, 0, false).rectTransform;
+        title.LabelContainer = Make.Rect("Labels", go).gameObject;
+    }
+}

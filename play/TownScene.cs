@@ -1,0 +1,78 @@
+// Scene "Town": the Game object, then the RoomList and its rooms, one builder method a room (a room
+// builder returns its Room; add it to the list in Town()). Street is where a new game starts.
+using System.Collections.Generic;
+using UnityEngine;
+
+public static partial class Scenes
+{
+    public static void Town()
+    {
+        GameBuilder.Build();
+        var rooms = Make.Obj("Rooms");
+        var list = rooms.AddComponent<RoomList>();
+        list.m_Rooms = new List<Room> { TownStreet(rooms) }.ToArray();
+    }
+
+    /// <summary>A room under parent with its music and camera limit (x0..x1); its portals are set after.</summary>
+    public static Room MakeRoom(string name, GameObject parent, string music, float x0, float x1)
+    {
+        var room = Make.Obj(name, parent).AddComponent<Room>();
+        room.music = music;
+        room.m_Dialogues = new List<Dialogue>();
+        var limit = room.m_CameraLimit = Make.Obj("CameraLimit", room.gameObject, (x0 + x1) / 2).AddComponent<BoxCollider2D>();
+        limit.size = new Vector2(x1 - x0, 144);
+        limit.isTrigger = true;
+        return room;
+    }
+
+    /// <summary>A solid wall (a collider that stops the player's step).</summary>
+    public static void Wall(string name, GameObject parent, float x, float y, float w, float h)
+    {
+        Make.Obj(name, parent, x, y).AddComponent<BoxCollider2D>().size = new Vector2(w, h);
+    }
+
+    /// <summary>
+    /// Town/Street: portals StreetStart (new game) and StreetEast; what Ch1Intro names: Luka (walks,
+    /// waves), the points LukaSpot, LukaShopSpot, CratePoint, CamIntro, ShopDoorPoint, ShopSign (shown,
+    /// hidden), ShopDoor (plays "open"), Crate (moved), Bag (parented to Luka and back).
+    /// </summary>
+    static Room TownStreet(GameObject rooms)
+    {
+        var room = MakeRoom("Street", rooms, "event:/music/town", -300, 300);
+        var go = room.gameObject;
+        room.m_Portals = new[] { Make.Obj("StreetStart", go, 0, -20).transform, Make.Obj("StreetEast", go, 120, -20).transform };
+        Wall("WallWest", go, -295, 0, 10, 144);
+        Wall("WallEast", go, 295, 0, 10, 144);
+        Make.Sprite("StreetBackground", go, "street_background").sortingOrder = -1000;
+
+        var luka = Make.Sprite("Luka", go, "luka_idle", -200, -10);
+        var anims = luka.gameObject.AddComponent<AnimatedSprite>();
+        anims.m_Animations = new[] { Frames("luka", "idle", 1, true), Frames("luka", "walk", 4, true), Frames("luka", "wave", 8, false) };
+        luka.gameObject.AddComponent<UpdateDepth>();
+        Make.Obj("LukaSpot", go, -30, -10);
+        Make.Obj("LukaShopSpot", go, 200, 0);
+        Make.Obj("CamIntro", go, -100, 0);
+        Make.Obj("ShopDoorPoint", go, 220, 0);
+
+        var sign = Make.Obj("ShopSign", go, 220, 40);
+        Make.Sprite("ShopSignLit", sign, "shop_sign_lit", 0, 0, false);
+        var door = Make.Sprite("ShopDoor", go, "shop_door", 220, 10).gameObject;
+        var open = Make.Clip("open", 0.5f);
+        open.AddEvent(0.5f, "Activate", "ShopDoorOpen");
+        Make.Anim(door, open);
+        door.AddComponent<AnimationActivator>().targets.Add(Make.Sprite("ShopDoorOpen", door, "shop_door_open", 0, 0, false).gameObject);
+
+        Make.Sprite("Crate", go, "crate", 60, -40).gameObject.AddComponent<UpdateDepth>();
+        Make.Obj("CratePoint", go, 90, -50);
+        Make.Sprite("Bag", go, "bag", -25, -12);
+        return room;
+    }
+
+    /// <summary>An AnimatedSprite animation of count placeholder frames "prefix_name_i" at 8 fps.</summary>
+    public static AnimatedSprite.AnimatedSpriteAnimation Frames(string prefix, string name, int count, bool loop)
+    {
+        var frames = new Sprite[count];
+        for (int i = 0; i < count; i++) frames[i] = new Sprite(prefix + "_" + name + "_" + i);
+        return new AnimatedSprite.AnimatedSpriteAnimation { m_Name = name, m_Frames = frames, m_Loop = loop, m_FPS = 8 };
+    }
+}

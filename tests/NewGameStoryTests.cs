@@ -1,0 +1,135 @@
+// Jobs 2, 11, 12 and 22: New Game plays Ch1Intro in Town/Street (lines, a choice, the task, tags, the
+// cutscene commands), and after a finished run Left Control fast-forwards it.
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class NewGameStoryTests
+{
+    StringWriter log;
+    (int frame, KeyCode key, int held)[] keys;
+
+    // New Game at 200; Space closes each line; Down picks the second choice; A ends the press_A hold;
+    // Tab shows and hides the phone; C calls (use_phone).
+    static readonly (int, KeyCode, int)[] NewGameKeys =
+    {
+        (200, KeyCode.Return, 1), (460, KeyCode.Space, 1), (620, KeyCode.Space, 1), (640, KeyCode.DownArrow, 1),
+        (660, KeyCode.Space, 1), (700, KeyCode.Space, 1), (740, KeyCode.Space, 1), (820, KeyCode.Space, 1),
+        (900, KeyCode.Space, 1), (1100, KeyCode.Space, 1), (1140, KeyCode.Space, 1), (1260, KeyCode.Space, 1),
+        (1340, KeyCode.Space, 1), (1460, KeyCode.Space, 1), (1500, KeyCode.A, 1), (1580, KeyCode.Space, 1),
+        (1620, KeyCode.Space, 1), (1660, KeyCode.Space, 1), (1700, KeyCode.Space, 1), (1740, KeyCode.Space, 1),
+        (1900, KeyCode.Tab, 1), (2000, KeyCode.Tab, 1), (2060, KeyCode.C, 1), (2100, KeyCode.Space, 1),
+        (2140, KeyCode.Space, 1), (2180, KeyCode.Space, 1), (2220, KeyCode.Space, 1), (2260, KeyCode.Space, 1),
+    };
+
+    void Start((int, KeyCode, int)[] presses, int runsCompleted = 0)
+    {
+        Engine.Reset();
+        Engine.Log = log = new StringWriter();
+        Scenes.Register();
+        if (runsCompleted > 0)
+            PlayerPrefs.SetString("Options", SaveGame.Encrypt(JsonUtility.ToJson(new OptionsData { RunCompleted = runsCompleted })));
+        keys = presses;
+        SceneManager.LoadScene(0);
+    }
+
+    void StepTo(int frame)
+    {
+        while (Engine.Frame < frame)
+        {
+            foreach (var k in keys) if (k.frame == Engine.Frame + 1) Engine.Press(k.key, k.held);
+            Engine.Step();
+        }
+        Assert.DoesNotContain("Exception", log.ToString());
+    }
+
+    static GameObject Find(string name) => GameObject.Find(name);
+
+    static void Near(float x, float y, GameObject go) =>
+        Assert.InRange(Vector2.Distance(new Vector2(x, y), go.transform.position), 0, 1);
+
+    [Fact]
+    public void NewGameLoadsFirstStoryPointAndShowsItsFirstLine()
+    {
+        Start(NewGameKeys);
+        StepTo(300);
+        Assert.Equal("Title", SceneManager.GetActiveScene().name);
+        StepTo(400);
+        Assert.Equal("Town", SceneManager.GetActiveScene().name);
+        Assert.Equal("Street", RoomList.currentRoom.name);
+        Near(0, -20, Game.player.gameObject);
+        Assert.Equal("Ch1Intro", Game.cutscene.currentQuest.name);
+        Assert.Contains("LOADING FIXED POINT Town/StreetStart", log.ToString());
+        Assert.True(Game.UI.m_Message.isVisible);
+        Assert.Equal("Tris", Game.UI.m_Message.m_CharacterName.text);
+        Assert.Equal("Brain_base", Game.UI.m_Message.FullPortrait.sprite.name);
+    }
+
+    [Fact]
+    public void DialogueShowsLinesChoiceTagsTaskPhoneAndCall()
+    {
+        Start(NewGameKeys);
+        StepTo(650);
+        Assert.True(Game.UI.m_Message.AreOptionsVisible);
+        Assert.Equal(1, Game.UI.m_Message.selectedOption);
+        StepTo(1290);
+        var text = log.ToString();
+        Assert.Contains("Ch1Intro Dialogue Tris: Five more minutes...", text);
+        Assert.Contains("FMOD start event:/cutscene/ding", text);
+        Assert.Equal("Meet Luka at the shop.", Game.SaveData.task);
+        Assert.True(Game.UI.m_Hints.transform.Find("move").gameObject.activeSelf);
+        Assert.Equal("Tris_Party_base", Game.UI.m_Message.FullPortrait.sprite.name);
+        StepTo(1990);
+        Assert.Contains("SideQuest Dialogue Stranger:", log.ToString());
+        Assert.True(Game.UI.m_TaskUI.visible);
+        Assert.Equal("Meet Luka at the shop.", Game.UI.m_TaskUI.taskTextType.m_TMTextField.text);
+        StepTo(2300);
+        Assert.Contains("Ch1Intro Dialogue Luka: Hurry", log.ToString());
+        Assert.Equal("Ch1Shop", Game.cutscene.currentQuest.name);
+        Assert.Equal("Go to the shop.", Game.SaveData.task);
+    }
+
+    [Fact]
+    public void CutsceneCommandsActOnTheNamedObjectsAndHoldTheStory()
+    {
+        Start(NewGameKeys);
+        StepTo(380);
+        Assert.True(Game.cutscene.isWaiting);
+        Assert.False(Game.UI.m_Message.isVisible);
+        Assert.Equal("music/intro", Game.SaveData.cutsceneMusic);
+        StepTo(520);
+        Assert.True(Game.cutscene.isWaiting);
+        StepTo(600);
+        Near(-30, -10, Find("Luka"));
+        StepTo(850);
+        Assert.Equal("party", Game.player.CurrentDressName);
+        StepTo(1090);
+        Assert.Equal(172, Game.sceneCamera.transform.position.x, 1);
+        Assert.True(Find("ShopDoorOpen").activeSelf);
+        Assert.True(Find("ShopSignLit").activeSelf);
+        StepTo(1170);
+        Assert.Equal("Luka", Find("Bag").transform.parent.name);
+        StepTo(1290);
+        Near(200, 0, Find("Luka"));
+        Assert.Null(Find("Bag").transform.parent);
+        Near(90, -50, Find("Crate"));
+        Assert.False(Find("ShopSign").transform.GetChild(0).gameObject.activeSelf);
+        Assert.True(string.IsNullOrEmpty(Game.SaveData.cutsceneMusic));
+        StepTo(1420);
+        Near(120, -20, Game.player.gameObject);
+        Assert.Contains("SET MUSIC intensity = 1", log.ToString());
+    }
+
+    [Fact]
+    public void LeftControlFastForwardsAfterAFinishedRun()
+    {
+        Start(new[] { (200, KeyCode.Return, 1), (400, KeyCode.LeftControl, 600), (560, KeyCode.Space, 1), (900, KeyCode.A, 1) }, 1);
+        StepTo(1000);
+        Assert.Contains("Ch1Intro Dialogue Born ready.", log.ToString());
+        Assert.Contains("SideQuest Dialogue Tris: *Who was that?*", log.ToString());
+        Game.UI.Options.Show(null);
+        Assert.True(Game.UI.Options.ScrubNote.gameObject.activeSelf);
+        Assert.Equal("LEFT CONTROL to skip dialogue", Game.UI.Options.ScrubNote.text);
+    }
+}
