@@ -157,7 +157,7 @@ public class Cutscene : MonoBehaviour
 
 	public void fadeOut()
 	{
-		Debug.Log("FADE IN!");
+		Debug.Log("FADE OUT!");
 		Game.UI.m_Effects.FadeToBlack(null, 0.5f);
 	}
 

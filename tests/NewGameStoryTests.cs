@@ -1,13 +1,12 @@
 // Jobs 2, 11, 12 and 22: New Game plays Ch1Intro in Town/Street (lines, a choice, the task, tags, the
 // cutscene commands), and after a finished run Left Control fast-forwards it.
-using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
 public class NewGameStoryTests
 {
-    StringWriter log;
+    GameRun run;
     (int frame, KeyCode key, int held)[] keys;
 
     // New Game at 200; Space closes each line; Down picks the second choice; A ends the press_A hold;
@@ -25,13 +24,11 @@ public class NewGameStoryTests
 
     void Start((int, KeyCode, int)[] presses, int runsCompleted = 0)
     {
-        Engine.Reset();
-        Engine.Log = log = new StringWriter();
-        Scenes.Register();
+        run = new GameRun(start: false);
         if (runsCompleted > 0)
             PlayerPrefs.SetString("Options", SaveGame.Encrypt(JsonUtility.ToJson(new OptionsData { RunCompleted = runsCompleted })));
         keys = presses;
-        SceneManager.LoadScene(0);
+        run.Start();
     }
 
     void StepTo(int frame)
@@ -41,7 +38,7 @@ public class NewGameStoryTests
             foreach (var k in keys) if (k.frame == Engine.Frame + 1) Engine.Press(k.key, k.held);
             Engine.Step();
         }
-        Assert.DoesNotContain("Exception", log.ToString());
+        Assert.DoesNotContain("Exception", run.Log);
     }
 
     static GameObject Find(string name) => GameObject.Find(name);
@@ -60,7 +57,7 @@ public class NewGameStoryTests
         Assert.Equal("Street", RoomList.currentRoom.name);
         Near(0, -20, Game.player.gameObject);
         Assert.Equal("Ch1Intro", Game.cutscene.currentQuest.name);
-        Assert.Contains("LOADING FIXED POINT Town/StreetStart", log.ToString());
+        Assert.Contains("LOADING FIXED POINT Town/StreetStart", run.Log);
         Assert.True(Game.UI.m_Message.isVisible);
         Assert.Equal("Tris", Game.UI.m_Message.m_CharacterName.text);
         Assert.Equal("Brain_base", Game.UI.m_Message.FullPortrait.sprite.name);
@@ -74,18 +71,18 @@ public class NewGameStoryTests
         Assert.True(Game.UI.m_Message.AreOptionsVisible);
         Assert.Equal(1, Game.UI.m_Message.selectedOption);
         StepTo(1290);
-        var text = log.ToString();
+        var text = run.Log;
         Assert.Contains("Ch1Intro Dialogue Tris: Five more minutes...", text);
         Assert.Contains("FMOD start event:/cutscene/ding", text);
         Assert.Equal("Meet Luka at the shop.", Game.SaveData.task);
         Assert.True(Game.UI.m_Hints.transform.Find("move").gameObject.activeSelf);
         Assert.Equal("Tris_Party_base", Game.UI.m_Message.FullPortrait.sprite.name);
         StepTo(1990);
-        Assert.Contains("SideQuest Dialogue Stranger:", log.ToString());
+        Assert.Contains("SideQuest Dialogue Stranger:", run.Log);
         Assert.True(Game.UI.m_TaskUI.visible);
         Assert.Equal("Meet Luka at the shop.", Game.UI.m_TaskUI.taskTextType.m_TMTextField.text);
         StepTo(2300);
-        Assert.Contains("Ch1Intro Dialogue Luka: Hurry", log.ToString());
+        Assert.Contains("Ch1Intro Dialogue Luka: Hurry", run.Log);
         Assert.Equal("Ch1Shop", Game.cutscene.currentQuest.name);
         Assert.Equal("Go to the shop.", Game.SaveData.task);
     }
@@ -118,7 +115,7 @@ public class NewGameStoryTests
         Assert.True(string.IsNullOrEmpty(Game.SaveData.cutsceneMusic));
         StepTo(1420);
         Near(120, -20, Game.player.gameObject);
-        Assert.Contains("SET MUSIC intensity = 1", log.ToString());
+        Assert.Contains("SET MUSIC intensity = 1", run.Log);
     }
 
     [Fact]
@@ -126,8 +123,8 @@ public class NewGameStoryTests
     {
         Start(new[] { (200, KeyCode.Return, 1), (400, KeyCode.LeftControl, 600), (560, KeyCode.Space, 1), (900, KeyCode.A, 1) }, 1);
         StepTo(1000);
-        Assert.Contains("Ch1Intro Dialogue Born ready.", log.ToString());
-        Assert.Contains("SideQuest Dialogue Tris: *Who was that?*", log.ToString());
+        Assert.Contains("Ch1Intro Dialogue Born ready.", run.Log);
+        Assert.Contains("SideQuest Dialogue Tris: *Who was that?*", run.Log);
         Game.UI.Options.Show(null);
         Assert.True(Game.UI.Options.ScrubNote.gameObject.activeSelf);
         Assert.Equal("LEFT CONTROL to skip dialogue", Game.UI.Options.ScrubNote.text);
