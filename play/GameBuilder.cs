@@ -18,6 +18,7 @@ public static class GameBuilder
     public static readonly List<Settings.StoryPoint> StoryPoints = new List<Settings.StoryPoint>
     {
         new Settings.StoryPoint { name = "Chapter 1", sceneRoom = "Town/StreetStart", questKnot = "Ch1Intro/start" },
+        new Settings.StoryPoint { name = "Yard fight", sceneRoom = "Town/YardStart", questKnot = "Ch1Intro" },
     };
 
     /// <summary>The player's skins (Player finds them by name) and each one's animations.</summary>
@@ -41,7 +42,7 @@ public static class GameBuilder
         game.m_Save = root.AddComponent<SaveGame>();
         game.stats = root.AddComponent<Stats>();
         game.smakTalk = root.AddComponent<SmakTalk>();
-        game.smakTalk.wordSprites = Make.Sprites("wrap");
+        game.smakTalk.wordSprites = Make.Sprites(FightContent.SmakWords);
         game.m_AudioManager = root.AddComponent<AudioManager>();
         var debug = root.AddComponent<DebugMenu>();
         debug.scenes = new List<string>();

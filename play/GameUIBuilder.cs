@@ -243,7 +243,7 @@ public static class GameUIBuilder
         var smak = Make.Rect("SmakTalk", go).gameObject;
         ui.smakTalkAnimation = Make.Anim(smak, "smakTalkIntro", "smakTalkWord");
         ui.smakTalkWord = Make.Image("Word", smak, null);
-        return ui;
+        return CombatUIBuilder.Complete(ui);
     }
 
     static Text LegacyText(string name, GameObject parent, string text, float x)

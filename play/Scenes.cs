@@ -9,5 +9,7 @@ public static partial class Scenes
         Engine.RegisterScene("Title", Title);
         Engine.RegisterScene("Loading", Loading);
         Engine.RegisterScene("Town", Town);
+        Engine.RegisterScene("Limbic", Limbic);
+        Engine.RegisterScene("Credits", Credits);
     }
 }

@@ -10,7 +10,8 @@ public static partial class Scenes
         GameBuilder.Build();
         var rooms = Make.Obj("Rooms");
         var list = rooms.AddComponent<RoomList>();
-        list.m_Rooms = new List<Room> { TownStreet(rooms) }.ToArray();
+        list.m_Rooms = new List<Room> { TownStreet(rooms), TownShop(rooms) }.ToArray();
+        TownRing(list);
     }
 
     /// <summary>A room under parent with its music and camera limit (x0..x1); its portals are set after.</summary>
@@ -65,6 +66,8 @@ public static partial class Scenes
         Make.Sprite("Crate", go, "crate", 60, -40).gameObject.AddComponent<UpdateDepth>();
         Make.Obj("CratePoint", go, 90, -50);
         Make.Sprite("Bag", go, "bag", -25, -12);
+        TownStreetTravel(room);
+        TownStreetLife(go);
         return room;
     }
 

@@ -1,5 +1,8 @@
 // Chapter 1, the first story point's quest (Settings: Town/StreetStart, Ch1Intro/start).
 // Knots named enter_SCENE_ROOM and use_phone are triggers; the functions below are Cutscene's.
+INCLUDE Ch1Intro_Travel.ink
+INCLUDE Ch1Intro_Fight.ink
+INCLUDE Ch1Intro_Quests.ink
 EXTERNAL fadeIn()
 EXTERNAL fadeOut()
 EXTERNAL show(entity)
