@@ -12,8 +12,7 @@ public static partial class Scenes
         var rooms = Make.Obj("Rooms");
         var room = MakeRoom("CreditsRoom", rooms, "event:/music/credits", -160, 160);
         room.m_Portals = new[] { Make.Obj("CreditsStart", room.gameObject).transform };
-        room.m_Quest = Make.Obj("Credits", room.gameObject).AddComponent<Dialogue>();
-        room.m_Quest.m_InkJSONAsset = Make.Story("Credits");
+        room.m_Quest = Make.Dialogue("Credits", room.gameObject);
         rooms.AddComponent<RoomList>().m_Rooms = new[] { room };
 
         var credits = Make.Rect("CreditsScreen", null, 960, 540).gameObject.AddComponent<Credits>();

@@ -18,7 +18,6 @@ public static class GameBuilder
     public static readonly List<Settings.StoryPoint> StoryPoints = new List<Settings.StoryPoint>
     {
         new Settings.StoryPoint { name = "Chapter 1", sceneRoom = "Town/StreetStart", questKnot = "Ch1Intro/start" },
-        new Settings.StoryPoint { name = "Yard fight", sceneRoom = "Town/YardStart", questKnot = "Ch1Intro" },
     };
 
     /// <summary>The player's skins (Player finds them by name) and each one's animations.</summary>
@@ -44,16 +43,12 @@ public static class GameBuilder
         game.smakTalk = root.AddComponent<SmakTalk>();
         game.smakTalk.wordSprites = Make.Sprites(FightContent.SmakWords);
         game.m_AudioManager = root.AddComponent<AudioManager>();
-        var debug = root.AddComponent<DebugMenu>();
-        debug.scenes = new List<string>();
+        root.AddComponent<DebugMenu>();
 
         game.settings = CreateSettings();
         var symbols = ScriptableObject.CreateInstance<TMP_SpriteAsset>();
         symbols.name = "InputSymbols";
-        symbols.spriteNames.AddRange(new[] { "PS4_Cross", "360_A", "PS4_Circle", "360_B", "PS4_Square", "360_X",
-            "PS4_Triangle", "360_Y", "PS4_L1", "360_LB", "PS4_L2", "360_LT", "PS4_L3", "360_Left_Stick", "PS4_R1",
-            "360_RB", "PS4_R2", "360_RT", "PS4_R3", "360_Right_Stick", "PS4_Dpad_Up", "360_Dpad_Up", "PS4_Dpad_Down",
-            "360_Dpad_Down", "PS4_Touch_Pad", "360_Back", "PS4_Options", "360_Start", "Mouse_Button_Right", "Keyboard_Space" });
+        symbols.spriteNames.Add("Keyboard_Space");   // the one symbol PlayerActions shows for the keyboard's bindings
         game.inputSpriteAsset = symbols;
         game.m_CarSkins = new[] { new Sprite("car_red"), new Sprite("car_blue") };
 
@@ -86,13 +81,7 @@ public static class GameBuilder
     {
         var list = new List<Dialogue>();
         foreach (var name in names)
-        {
-            var story = Make.Story(name);
-            if (story == null) continue;
-            var dialogue = Make.Obj(name, root).AddComponent<Dialogue>();
-            dialogue.m_InkJSONAsset = story;
-            list.Add(dialogue);
-        }
+            if (Make.Story(name) != null) list.Add(Make.Dialogue(name, root));
         return list;
     }
 
@@ -101,9 +90,7 @@ public static class GameBuilder
         var go = Make.Obj("Player", root);
         var player = go.AddComponent<Player>();
         player.walkEvent = "event:/player/footstep";
-        var box = go.AddComponent<BoxCollider2D>();
-        box.size = new Vector2(12, 4);
-        box.isTrigger = true;
+        Make.Trigger(go, 0, 0, 12, 4);
         go.AddComponent<Rigidbody2D>();
         foreach (var skin in Skins)
         {

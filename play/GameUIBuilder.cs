@@ -35,8 +35,8 @@ public static class GameUIBuilder
         ui.m_Message = Message(go);
 
         var saving = Make.Rect("Saving", go, 860, -480).gameObject;
-        ui.savingAnimation = Make.Anim(saving, Toggle(Make.Clip("saving", 2f), "SavingIcon"));
-        saving.AddComponent<AnimationActivator>().targets.Add(Make.Image("SavingIcon", saving, "saving", active: false).gameObject);
+        var icon = Make.Image("SavingIcon", saving, "saving", active: false).gameObject;
+        ui.savingAnimation = Make.Anim(saving, Make.Shows(saving, Make.Clip("saving", 2f), icon));
 
         Make.Anim(Make.Rect("UltraAttack", go).gameObject, "ultraAttackPortraitTris", "ultraAttackPortraitSubris");
         ui.pause = Pause(go);
@@ -48,14 +48,6 @@ public static class GameUIBuilder
         effects.m_TravelFade = Make.Image("Fade", effects.gameObject, "fade");
         effects.m_TravelFade.color = Color.black;
         return ui;
-    }
-
-    /// <summary>The clip shows target at its start and hides it at its end.</summary>
-    static AnimationClip Toggle(AnimationClip clip, string target)
-    {
-        clip.AddEvent(0, "Activate", target);
-        clip.AddEvent(clip.length, "Deactivate", target);
-        return clip;
     }
 
     static TextType Typer(GameObject go, TMP_Text field)
@@ -74,13 +66,10 @@ public static class GameUIBuilder
 
         // The phone slides in and out: its clips show and hide it.
         var slot = Make.Rect("PhoneSlot", go, 700, -250).gameObject;
-        var show = Make.Clip("taskPhoneShow");
-        show.AddEvent(0, "Activate", "Phone");
-        var hide = Make.Clip("taskPhoneHide");
-        hide.AddEvent(hide.length, "Deactivate", "Phone");
-        task.m_Phone = Make.Anim(slot, show, hide);
+        task.m_Phone = Make.Anim(slot, Make.Event(Make.Clip("taskPhoneShow"), 0, "Activate", "Phone"),
+            Make.Event(Make.Clip("taskPhoneHide"), 0.5f, "Deactivate", "Phone"));
         var phone = Make.Image("Phone", slot, "phone", active: false).gameObject;
-        slot.AddComponent<AnimationActivator>().targets.Add(phone);
+        Make.Activator(slot, phone);
         task.m_MochiPhone = Make.AnimSprite(Make.Image("MochiPhone", phone, "mochiPhone_idle", 0, 60).gameObject, "mochiPhone", "idle", "talk");
         task.taskTextType = Typer(slot, Make.Text("TaskText", phone, "", 0, -20));
 
@@ -237,13 +226,32 @@ public static class GameUIBuilder
         ui.CheatSheetIconTooltip = Make.Text("Tooltip", ui.CheatSheetIcon, "", -40, 0);
 
         ui.challengeMode = Make.Rect("ChallengeMode", go, 0, 480, false);
-        ui.challengeScore = Make.Text("Score", ui.challengeMode.gameObject);
-        ui.challengeTime = Make.Text("Time", ui.challengeMode.gameObject, "", 200, 0);
         ui.smakMod = Make.Text("SmakMod", go, "", 0, 420);
         var smak = Make.Rect("SmakTalk", go).gameObject;
         ui.smakTalkAnimation = Make.Anim(smak, "smakTalkIntro", "smakTalkWord");
         ui.smakTalkWord = Make.Image("Word", smak, null);
-        return CombatUIBuilder.Complete(ui);
+
+        // What the clips show and hide. The guard break popup hides itself at its clip's end.
+        var guardBreak = ui.m_PopupGuardBreak.gameObject;
+        Make.Shows(guardBreak, ui.m_PopupGuardBreak.GetClip("guardBreak"), guardBreak);
+
+        // The turn banners.
+        var turn = ui.m_TurnTransition.gameObject;
+        Make.Shows(turn, ui.m_TurnTransition.GetClip("combatTurnPlayer"), Make.Text("PlayerTurn", turn, "YOUR TURN", 0, 200, false).gameObject);
+        Make.Shows(turn, ui.m_TurnTransition.GetClip("combatTurnEnemy"), Make.Text("EnemyTurn", turn, "ENEMY TURN", 0, 200, false).gameObject);
+
+        // The damage total shows from damagePop until damageHide.
+        var total = ui.m_DamageText.gameObject;
+        total.SetActive(false);
+        Make.Activator(damage, total);
+        Make.Event(ui.m_DamageAnimation.GetClip("damagePop"), 0, "Activate", total.name);
+        Make.Event(ui.m_DamageAnimation.GetClip("damageHide"), 0, "Deactivate", total.name);
+
+        // Smak talk: its banner, then each word while its clip plays.
+        Make.Shows(smak, ui.smakTalkAnimation.GetClip("smakTalkIntro"), Make.Text("Intro", smak, "SMAK TALK!", 0, 300, false).gameObject);
+        ui.smakTalkWord.gameObject.SetActive(false);
+        Make.Shows(smak, ui.smakTalkAnimation.GetClip("smakTalkWord"), ui.smakTalkWord.gameObject);
+        return ui;
     }
 
     static Text LegacyText(string name, GameObject parent, string text, float x)

@@ -24,7 +24,7 @@ public static partial class Scenes
         Wall("WallSouth", go, 0, -64, 300, 8);
 
         var door = Make.Sprite("LoungeDoor", go, "lounge_door", -120, -20).gameObject;
-        Trigger(door, 0, 0, 12, 20);
+        Make.Trigger(door, 0, 0, 12, 20);
         var back = door.AddComponent<ActionGotoRoom>();
         back.m_Scene = "Town";
         back.m_Entry = "PlatformLift";

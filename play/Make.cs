@@ -50,6 +50,16 @@ public static class Make
         return renderer;
     }
 
+    /// <summary>A trigger collider on go (centre offset x, y; size w x h).</summary>
+    public static BoxCollider2D Trigger(GameObject go, float x, float y, float w, float h)
+    {
+        var box = go.AddComponent<BoxCollider2D>();
+        box.offset = new Vector2(x, y);
+        box.size = new Vector2(w, h);
+        box.isTrigger = true;
+        return box;
+    }
+
     /// <summary>A button with its label text, wired to onClick.</summary>
     public static Button Button(string name, GameObject parent, string label, float x, float y, UnityAction onClick)
     {
@@ -81,23 +91,53 @@ public static class Make
         return new AnimationClip(name, length, loop);
     }
 
-    /// <summary>A legacy Animation holding clips (names: clips of 0.5 s); plays only when told.</summary>
-    public static Animation Anim(GameObject go, params object[] clips)
+    /// <summary>A legacy Animation holding clips of 0.5 s by name; plays only when told.</summary>
+    public static Animation Anim(GameObject go, params string[] clips) => Anim(go, Array.ConvertAll(clips, c => Clip(c)));
+
+    /// <summary>A legacy Animation holding clips; plays only when told.</summary>
+    public static Animation Anim(GameObject go, params AnimationClip[] clips)
     {
         var anim = go.AddComponent<Animation>();
         anim.playAutomatically = false;
-        foreach (var c in clips) anim.AddClip(c as AnimationClip ?? Clip((string)c));
+        foreach (var c in clips) anim.AddClip(c);
         return anim;
     }
 
-    /// <summary>A looping frame animation per name, one placeholder sprite "prefix_name" each.</summary>
+    /// <summary>The clip with one more event: function(target) at time (e.g. an AnimationActivator's Activate).</summary>
+    public static AnimationClip Event(AnimationClip clip, float time, string function, string target)
+    {
+        clip.AddEvent(time, function, target);
+        return clip;
+    }
+
+    /// <summary>The clip shows target at its start and hides it at its end (go: the object it animates).</summary>
+    public static AnimationClip Shows(GameObject go, AnimationClip clip, GameObject target)
+    {
+        Activator(go, target);
+        return Event(Event(clip, 0, "Activate", target.name), clip.length, "Deactivate", target.name);
+    }
+
+    /// <summary>go's AnimationActivator (added once) with more targets, which its clips' events turn on and off.</summary>
+    public static AnimationActivator Activator(GameObject go, params GameObject[] targets)
+    {
+        var activator = go.GetComponent<AnimationActivator>() ?? go.AddComponent<AnimationActivator>();
+        activator.targets.AddRange(targets);
+        return activator;
+    }
+
+    /// <summary>An AnimatedSprite animation of count placeholder frames "prefix_name_i" (one: "prefix_name") at 8 fps.</summary>
+    public static AnimatedSprite.AnimatedSpriteAnimation Frames(string prefix, string name, int count = 1, bool loop = true)
+    {
+        var frames = new Sprite[count];
+        for (int i = 0; i < count; i++) frames[i] = new Sprite(prefix + "_" + name + (count == 1 ? "" : "_" + i));
+        return new AnimatedSprite.AnimatedSpriteAnimation { m_Name = name, m_Frames = frames, m_Loop = loop, m_FPS = 8 };
+    }
+
+    /// <summary>An AnimatedSprite on go with a looping one-frame animation per name.</summary>
     public static AnimatedSprite AnimSprite(GameObject go, string prefix, params string[] names)
     {
         var sprite = go.AddComponent<AnimatedSprite>();
-        sprite.m_Animations = Array.ConvertAll(names, n => new AnimatedSprite.AnimatedSpriteAnimation
-        {
-            m_Name = n, m_Frames = new[] { new Sprite(prefix + "_" + n) }, m_Loop = true, m_FPS = 8
-        });
+        sprite.m_Animations = Array.ConvertAll(names, n => Frames(prefix, n));
         return sprite;
     }
 
@@ -108,6 +148,14 @@ public static class Make
     {
         string path = Path.Combine(AppContext.BaseDirectory, "Stories", name + ".json");
         return File.Exists(path) ? new TextAsset(File.ReadAllText(path)) { name = name } : null;
+    }
+
+    /// <summary>A Dialogue named name under parent, on the story Stories/STORY.json (story: name if not given).</summary>
+    public static Dialogue Dialogue(string name, GameObject parent, string story = null)
+    {
+        var dialogue = Obj(name, parent).AddComponent<Dialogue>();
+        dialogue.m_InkJSONAsset = Story(story ?? name);
+        return dialogue;
     }
 }
 

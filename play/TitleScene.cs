@@ -18,28 +18,17 @@ public static partial class Scenes
         Make.Image("Background", go, "title_background");
 
         // The intro: each logo clip shows its logo while it plays; the last one shows the menu.
-        var activator = go.AddComponent<AnimationActivator>();
-        AnimationClip Logo(string clip, string logo, float length)
-        {
-            activator.targets.Add(Make.Image(logo, go, logo.ToLower(), 0, 0, false).gameObject);
-            var c = Make.Clip(clip, length);
-            c.AddEvent(0, "Activate", logo);
-            c.AddEvent(length, "Deactivate", logo);
-            return c;
-        }
-        title.DevLogoAnimation = Logo("devLogo", "DevLogo", 0.5f);
-        title.HumbleLogoAnimation = Logo("humbleLogo", "HumbleLogo", 0.5f);
-        title.TrainRideAnimation = Logo("trainRide", "TrainRide", 1f);
-        var gameLogo = Make.Clip("gameLogo", 0.5f);
-        gameLogo.AddEvent(0, "Activate", "GameLogo");
-        gameLogo.AddEvent(gameLogo.length, "Activate", "MenuContents");
+        title.DevLogoAnimation = Make.Shows(go, Make.Clip("devLogo"), Make.Image("DevLogo", go, "devlogo", 0, 0, false).gameObject);
+        title.HumbleLogoAnimation = Make.Shows(go, Make.Clip("humbleLogo"), Make.Image("HumbleLogo", go, "humblelogo", 0, 0, false).gameObject);
+        title.TrainRideAnimation = Make.Shows(go, Make.Clip("trainRide", 1f), Make.Image("TrainRide", go, "trainride", 0, 0, false).gameObject);
+        var gameLogo = Make.Event(Make.Event(Make.Clip("gameLogo"), 0, "Activate", "GameLogo"), 0.5f, "Activate", "MenuContents");
         title.GameLogoAnimations = new List<AnimationClip> { gameLogo };
         title.m_Animation = Make.Anim(go, title.DevLogoAnimation, title.HumbleLogoAnimation, title.TrainRideAnimation, gameLogo);
-        activator.targets.Add(Make.Image("GameLogo", go, "game_logo", 0, 200, false).gameObject);
+        Make.Activator(go, Make.Image("GameLogo", go, "game_logo", 0, 200, false).gameObject);
 
         title.MenuContents = Make.Rect("MenuContents", go, 0, -150, false);
         var menu = title.MenuContents.gameObject;
-        activator.targets.Add(menu);
+        Make.Activator(go, menu);
         title.ButtonNewGame = Make.Button("NewGame", menu, "NEW GAME", 0, 0, () => title.OnNewGameClicked(false));
         title.ButtonContinue = Make.Button("Continue", menu, "CONTINUE", 0, -60, title.OnContinueClicked);
         title.ButtonNewGamePlus = Make.Button("NewGamePlus", menu, "NEW GAME+", 0, -120, () => title.OnNewGameClicked(true));
@@ -48,7 +37,5 @@ public static partial class Scenes
         menu.AddComponent<MenuNavigation>().items.AddRange(new Selectable[] { title.ButtonNewGame, title.ButtonContinue, title.ButtonNewGamePlus, options, quit });
 
         title.Focus = Make.Image("Focus", go, "focus_frame", 0, 0, false).rectTransform;
-        title.FocusWider = Make.Image("FocusWider", go, "focus_frame_wide", 0, 0, false).rectTransform;
-        title.LabelContainer = Make.Rect("Labels", go).gameObject;
     }
 }

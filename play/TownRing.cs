@@ -2,26 +2,30 @@
 // is inactive until then, so its Combat wakes on entry). Ring: Masta (an EnemyConfig, sprite skins
 // with a rage skin) and smak talk, reached by the RingGate at the east end of Street; entering it
 // starts Ch1Intro at ring_fight. Yard: Thug (a CombatPatternConfig, an Animator skin) and orb
-// spawners, reached by its story point. A Unity prefab is a template under the inactive "Prefabs".
+// spawners, reached by the YardGate at the Shop's west wall; winning it fires Ch1Intro's yard_win.
+// A Unity prefab is a template under the inactive "Prefabs".
 using System.Linq;
 using UnityEngine;
 
 public static partial class Scenes
 {
-    /// <summary>Adds the rooms Ring and Yard to the list, and the RingGate portal to Street.</summary>
+    /// <summary>An enemy skin's animations: looping ones, then ones played once ("name:frames").</summary>
+    const string EnemyLoops = "idle idlefrenzy twirl stab stabfrenzy dizzy pain_knockup ultraStart";
+    const string EnemyOnce = "opening:4 pain:4 defeat:6";
+
+    /// <summary>Adds the rooms Ring and Yard to the list, and their gates: RingGate to Street, YardGate to Shop.</summary>
     public static void TownRing(RoomList list)
     {
         var (ringRoom, ring) = FightRoom("Ring", list.gameObject, 2000, FightEnemy("Masta", false));
         ring.enemy.config = FightContent.Masta();
-        var rage = Make.Sprite("SkinRage", ring.enemy.gameObject, "masta_rage_idle_0", 0, 0, false);
+        var rage = Make.Sprite("SkinRage", ring.enemy.gameObject, "masta_rage_idle", 0, 0, false);
         ring.enemy.rageSkin = rage.gameObject;
         EnemySkin(rage.gameObject, "masta_rage");
         ring.enemy.knockUpSpriteRenderer = Make.Sprite("KnockUp", ring.enemy.gameObject, "masta_knockup", 0, 10, false);
         ring.enemy.rageSpriteDamaged = new Sprite("masta_rage_knockup");
         ring.enemy.regenSpeed = CombatEnemy.RegenSpeed.Slow;
         ring.arena.tutorial = true;
-        ring.m_SmakTalk = Make.Obj("SmakTalk", ring.gameObject).AddComponent<Dialogue>();
-        ring.m_SmakTalk.m_InkJSONAsset = Make.Story("SmakTalk");
+        ring.m_SmakTalk = Make.Dialogue("SmakTalk", ring.gameObject);
         var story = Make.Obj("RingStory", ringRoom.gameObject).AddComponent<QuestAutoStart>();
         story.m_QuestName = "Ch1Intro";
         story.m_KnotName = "ring_fight";
@@ -42,14 +46,18 @@ public static partial class Scenes
             spawner.spawnPrefabDepression = orbs[1];
         }
         list.m_Rooms = list.m_Rooms.Concat(new[] { ringRoom, yardRoom }).ToArray();
+        Gate(list, "Street", 285, ringRoom);
+        Gate(list, "Shop", 915, yardRoom);
+    }
 
-        var street = list.m_Rooms.First(r => r.name == "Street").gameObject;
-        var gate = Make.Sprite("RingGate", street, "ring_gate", 285, -20).gameObject;
-        var box = gate.AddComponent<BoxCollider2D>();
-        box.size = new Vector2(10, 80);
-        box.isTrigger = true;
+    /// <summary>The gate to a fight room: a wall-high portal at (x, -20) in the room named from, saving.</summary>
+    static void Gate(RoomList list, string from, float x, Room fight)
+    {
+        var room = list.m_Rooms.First(r => r.name == from).gameObject;
+        var gate = Make.Sprite(fight.name + "Gate", room, fight.name.ToLower() + "_gate", x, -20).gameObject;
+        Make.Trigger(gate, 0, 0, 10, 80);
         var portal = gate.AddComponent<RoomTrigger>();
-        portal.m_TargetPortal = ringRoom.m_Portals[0];
+        portal.m_TargetPortal = fight.m_Portals[0];
         portal.ForceSave = true;
         portal.m_DoorSound = true;
     }
@@ -108,7 +116,7 @@ public static partial class Scenes
     {
         var go = Make.Obj("Tris", combat, -60, -20);
         var player = go.AddComponent<CombatPlayer>();
-        player.m_Skin = Skin(Make.Sprite("Skin", go, "tris_fight_idle_0").gameObject, "tris_fight",
+        player.m_Skin = Skin(Make.Sprite("Skin", go, "tris_fight_idle").gameObject, "tris_fight",
             "idle idleexhausted leap victory special pain",
             "dodgehorizontal:3 dodgevertical:3 swing:6 smash:18 overhead:10 upswing:6 backstab:10 knockup:10 special_start:6 parry:3 defeat:6");
 
@@ -141,12 +149,12 @@ public static partial class Scenes
         string low = name.ToLower();
         var go = Make.Obj(name, combat, 70, -20);
         var enemy = go.AddComponent<CombatEnemy>();
-        var skin = Make.Sprite("Skin", go, low + "_idle_0").gameObject;
+        var skin = Make.Sprite("Skin", go, low + "_idle").gameObject;
         if (animator)
         {
             enemy.m_SkinAnimator = skin.AddComponent<Animator>();
-            foreach (var n in "idle idlefrenzy twirl stab stabfrenzy dizzy pain_knockup ultraStart".Split(' ')) enemy.m_SkinAnimator.AddClip(Make.Clip(n, 0.5f, true));
-            foreach (var n in "opening pain defeat".Split(' ')) enemy.m_SkinAnimator.AddClip(Make.Clip(n, 0.5f));
+            foreach (var n in EnemyLoops.Split(' ')) enemy.m_SkinAnimator.AddClip(Make.Clip(n, 0.5f, true));
+            foreach (var n in EnemyOnce.Split(' ')) enemy.m_SkinAnimator.AddClip(Make.Clip(n.Split(':')[0], 0.5f));
         }
         else
         {
@@ -182,23 +190,22 @@ public static partial class Scenes
         {
             var clip = Make.Clip(n, 0.8f);
             clip.AddEvent(0.3f, "Hit");
-            return (object)clip;
+            return clip;
         });
         enemy.attackTemplate = Make.Anim(dagger, strikes.Append(Make.Clip("combatDaggerDeflect", 0.3f)).ToArray());
         return enemy;
     };
 
-    static AnimatedSprite EnemySkin(GameObject go, string prefix) => Skin(go, prefix,
-        "idle idlefrenzy twirl stab stabfrenzy dizzy pain_knockup ultraStart", "opening:4 pain:4 defeat:6");
+    static AnimatedSprite EnemySkin(GameObject go, string prefix) => Skin(go, prefix, EnemyLoops, EnemyOnce);
 
     /// <summary>Looping one-frame animations, then ones played once ("name:frames", 20 fps).</summary>
     static AnimatedSprite Skin(GameObject go, string prefix, string loops, string once)
     {
         var sprite = go.AddComponent<AnimatedSprite>();
-        sprite.m_Animations = loops.Split(' ').Select(n => Frames(prefix, n, 1, true)).Concat(once.Split(' ').Select(s =>
+        sprite.m_Animations = loops.Split(' ').Select(n => Make.Frames(prefix, n)).Concat(once.Split(' ').Select(s =>
         {
             var part = s.Split(':');
-            var animation = Frames(prefix, part[0], int.Parse(part[1]), false);
+            var animation = Make.Frames(prefix, part[0], int.Parse(part[1]), false);
             animation.m_FPS = 20;
             return animation;
         })).ToArray();
@@ -212,11 +219,9 @@ public static partial class Scenes
         var go = Make.Obj(name, prefabs);
         Make.Sprite("orb", go, name.ToLower());
         go.AddComponent<CombatAnimationListener>();
-        go.AddComponent<AnimationActivator>().targets.Add(go);
         var fly = Make.Clip("orbFly", 3f);
         fly.AddEvent(3f, landing);
-        fly.AddEvent(3f, "Deactivate", name);
-        Make.Anim(go, fly).playAutomatically = true;
+        Make.Anim(go, Make.Shows(go, fly, go)).playAutomatically = true;
         return go;
     }
 }

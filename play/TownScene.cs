@@ -20,9 +20,7 @@ public static partial class Scenes
         var room = Make.Obj(name, parent).AddComponent<Room>();
         room.music = music;
         room.m_Dialogues = new List<Dialogue>();
-        var limit = room.m_CameraLimit = Make.Obj("CameraLimit", room.gameObject, (x0 + x1) / 2).AddComponent<BoxCollider2D>();
-        limit.size = new Vector2(x1 - x0, 144);
-        limit.isTrigger = true;
+        room.m_CameraLimit = Make.Trigger(Make.Obj("CameraLimit", room.gameObject, (x0 + x1) / 2), 0, 0, x1 - x0, 144);
         return room;
     }
 
@@ -35,7 +33,8 @@ public static partial class Scenes
     /// <summary>
     /// Town/Street: portals StreetStart (new game) and StreetEast; what Ch1Intro names: Luka (walks,
     /// waves), the points LukaSpot, LukaShopSpot, CratePoint, CamIntro, ShopDoorPoint, ShopSign (shown,
-    /// hidden), ShopDoor (plays "open"), Crate (moved), Bag (parented to Luka and back).
+    /// hidden), ShopDoor (plays "open", its Animator's state: TownStreetTravel), Crate (moved), Bag
+    /// (parented to Luka and back).
     /// </summary>
     static Room TownStreet(GameObject rooms)
     {
@@ -47,8 +46,8 @@ public static partial class Scenes
         Make.Sprite("StreetBackground", go, "street_background").sortingOrder = -1000;
 
         var luka = Make.Sprite("Luka", go, "luka_idle", -200, -10);
-        var anims = luka.gameObject.AddComponent<AnimatedSprite>();
-        anims.m_Animations = new[] { Frames("luka", "idle", 1, true), Frames("luka", "walk", 4, true), Frames("luka", "wave", 8, false) };
+        luka.gameObject.AddComponent<AnimatedSprite>().m_Animations =
+            new[] { Make.Frames("luka", "idle"), Make.Frames("luka", "walk", 4), Make.Frames("luka", "wave", 8, false) };
         luka.gameObject.AddComponent<UpdateDepth>();
         Make.Obj("LukaSpot", go, -30, -10);
         Make.Obj("LukaShopSpot", go, 200, 0);
@@ -58,10 +57,7 @@ public static partial class Scenes
         var sign = Make.Obj("ShopSign", go, 220, 40);
         Make.Sprite("ShopSignLit", sign, "shop_sign_lit", 0, 0, false);
         var door = Make.Sprite("ShopDoor", go, "shop_door", 220, 10).gameObject;
-        var open = Make.Clip("open", 0.5f);
-        open.AddEvent(0.5f, "Activate", "ShopDoorOpen");
-        Make.Anim(door, open);
-        door.AddComponent<AnimationActivator>().targets.Add(Make.Sprite("ShopDoorOpen", door, "shop_door_open", 0, 0, false).gameObject);
+        Make.Activator(door, Make.Sprite("ShopDoorOpen", door, "shop_door_open", 0, 0, false).gameObject);
 
         Make.Sprite("Crate", go, "crate", 60, -40).gameObject.AddComponent<UpdateDepth>();
         Make.Obj("CratePoint", go, 90, -50);
@@ -69,13 +65,5 @@ public static partial class Scenes
         TownStreetTravel(room);
         TownStreetLife(go);
         return room;
-    }
-
-    /// <summary>An AnimatedSprite animation of count placeholder frames "prefix_name_i" at 8 fps.</summary>
-    public static AnimatedSprite.AnimatedSpriteAnimation Frames(string prefix, string name, int count, bool loop)
-    {
-        var frames = new Sprite[count];
-        for (int i = 0; i < count; i++) frames[i] = new Sprite(prefix + "_" + name + "_" + i);
-        return new AnimatedSprite.AnimatedSpriteAnimation { m_Name = name, m_Frames = frames, m_Loop = loop, m_FPS = 8 };
     }
 }

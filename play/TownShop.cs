@@ -1,7 +1,8 @@
 // Town/Shop, behind Street's shop door: walls and the counter, the entry portal back to the street,
 // the shopkeeper (an Interactible whose trigger the room dialogue Shopkeeper answers), the staff door
 // (quest actions: the assistant's line, then out the back way between fades) and the lift up to
-// Limbic's Council Lounge. Built after Street, whose portals it links to its own.
+// Limbic's Council Lounge. Built after Street, whose portals it links to its own. TownRing adds the
+// YardGate (to the Yard fight) on its west wall.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -23,14 +24,13 @@ public static partial class Scenes
         var keeper = Make.Sprite("Shopkeeper", go, "shopkeeper", 960, 12).gameObject;
         keeper.AddComponent<UpdateDepth>();
         keeper.AddComponent<Interactible>().m_Trigger = "talk_shopkeeper";
-        Trigger(keeper, 0, -10, 20, 20);
+        Make.Trigger(keeper, 0, -10, 20, 20);
 
         // The assistant's dialogue sits outside the rooms, so it goes on after the room changes.
         Make.Sprite("Assistant", go, "assistant", 1040, 12).gameObject.AddComponent<UpdateDepth>();
-        var assistant = Make.Obj("ShopAssistant", rooms).AddComponent<Dialogue>();
-        assistant.m_InkJSONAsset = Make.Story("ShopAssistant");
+        var assistant = Make.Dialogue("ShopAssistant", rooms);
         var staff = Make.Sprite("StaffDoor", go, "staff_door", 1060, 18).gameObject;
-        Trigger(staff, 0, 0, 16, 12);
+        Make.Trigger(staff, 0, 0, 16, 12);
         var say = staff.AddComponent<ActionStartDialogue>();
         say.m_Dialogue = assistant;
         say.m_Knot = "back_way";

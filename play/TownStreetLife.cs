@@ -12,8 +12,7 @@ public static partial class Scenes
     static void TownStreetLife(GameObject go)
     {
         // A Dialogue of the scene on Ch1Intro's story, which the TestQuests' actions start.
-        var talk = Make.Obj("StreetTalk", go).AddComponent<Dialogue>();
-        talk.m_InkJSONAsset = Make.Story("Ch1Intro");
+        var talk = Make.Dialogue("StreetTalk", go, "Ch1Intro");
 
         // Job 14. The step counter and the timer count from the player's step into the puddle.
         var wetShoes = StreetTest(Make.Obj("WetShoes", go), "Ch1Intro/street_puddle");
@@ -29,10 +28,10 @@ public static partial class Scenes
         bump.m_Trigger = "street_lamppost";
         bump.m_EnterOnly = true;
         bump.m_Once = false;
-        Trigger(lamp, 0, 0, 6, 16);
+        Make.Trigger(lamp, 0, 0, 6, 16);
         var puddle = Make.Sprite("Puddle", go, "puddle", -40, -40).gameObject;
         puddle.AddComponent<QuestCollider>().m_Trigger = "street_puddle";
-        Trigger(puddle, 0, 0, 24, 12);
+        Make.Trigger(puddle, 0, 0, 24, 12);
 
         // The cafe door: crossing y -5 in front of it rings its bell.
         var bell = Make.Sprite("CafeBell", go, "cafe_bell", 0, 16).gameObject;
@@ -52,7 +51,7 @@ public static partial class Scenes
         var bench = Make.Sprite("Bench", go, "bench", -75, 10).gameObject;
         var sit = StreetTest(bench);
         sit.m_TestCollider = sit.m_TestColliderEnterOnly = sit.m_Once = true;
-        Trigger(bench, 0, -5, 20, 16);
+        Make.Trigger(bench, 0, -5, 20, 16);
         var benchTalk = bench.AddComponent<ActionStartDialogue>();
         benchTalk.m_Dialogue = talk;
         benchTalk.m_Knot = "street_bench";
@@ -65,7 +64,7 @@ public static partial class Scenes
         // The corner by the railing: standing there, the drummer plays and the flyer man gives a flyer once.
         var corner = StreetTest(Make.Obj("Corner", go, -135, -45));
         corner.m_TestCollider = true;
-        Trigger(corner.gameObject, 0, 0, 20, 20);
+        Make.Trigger(corner.gameObject, 0, 0, 20, 20);
         var drummer = Make.Sprite("Drummer", corner.gameObject, "drummer", -5, 6, false).gameObject;
         drummer.AddComponent<AnimationEventListener>();
         var drum = Make.Clip("drum", 1);
@@ -84,7 +83,7 @@ public static partial class Scenes
         // The bus stop on the curb side: waiting there starts the quest at street_busstop.
         var stop = StreetTest(Make.Sprite("BusStop", go, "bus_stop", -100, -50).gameObject);
         stop.m_TestCollider = true;
-        Trigger(stop.gameObject, 0, -3, 30, 8);
+        Make.Trigger(stop.gameObject, 0, -3, 30, 8);
         var wait = Make.Obj("BusStopStart", stop.gameObject, 0, 0, false).AddComponent<QuestAutoStart>();
         wait.m_QuestName = "Ch1Intro";
         wait.m_KnotName = "street_busstop";
@@ -92,7 +91,7 @@ public static partial class Scenes
         // The TV shop window: its tile wall (TransitionWall) runs while the player stands in front.
         var window = StreetTest(Make.Sprite("TVShop", go, "tv_shop", 150, 12).gameObject);
         window.m_TestCollider = true;
-        Trigger(window.gameObject, 0, -17, 24, 10);
+        Make.Trigger(window.gameObject, 0, -17, 24, 10);
         var wall = Make.Obj("TVWall", window.gameObject, -10, 0, false);
         wall.transform.localScale = new Vector3(0.1f, 0.1f, 1);
         var row = Make.Obj("Row", wall, 0, 0, false).AddComponent<TransitionRow>();
@@ -133,19 +132,19 @@ public static partial class Scenes
         // Walkers on the pavement (two at a time out of four), in and out at the railing and the east end;
         // the roadworks turn those on the curb side back.
         var walkers = Make.Obj("Walkers", go, 70, -40).AddComponent<NPCSpawner>();
-        Trigger(walkers.gameObject, 0, 0, 440, 16);
+        Make.Trigger(walkers.gameObject, 0, 0, 440, 16);
         walkers.m_Prefabs = new List<GameObject>();
         foreach (var name in new[] { "Jogger", "Granny", "Postman", "Tourist" }) walkers.m_Prefabs.Add(StreetWalker(name, prefabs));
         walkers.m_SpawnOnStart = 2;
-        walkers.m_SpawnZoneLeft = Trigger(Make.Obj("WalkersWest", go, -155, -40), 0, 0, 4, 16);
-        walkers.m_SpawnZoneRight = Trigger(Make.Obj("WalkersEast", go, 290, -40), 0, 0, 4, 16);
+        walkers.m_SpawnZoneLeft = Make.Trigger(Make.Obj("WalkersWest", go, -155, -40), 0, 0, 4, 16);
+        walkers.m_SpawnZoneRight = Make.Trigger(Make.Obj("WalkersEast", go, 290, -40), 0, 0, 4, 16);
         StreetDespawner("DespawnWest", go, -160, -40, 20, true).m_Spawner = walkers;
         StreetDespawner("DespawnEast", go, 295, -40, 20, false).m_Spawner = walkers;
-        Trigger(Make.Sprite("Roadworks", go, "roadworks", -20, -46).gameObject, 0, 0, 8, 6).gameObject.AddComponent<NPCFlip>();
+        Make.Trigger(Make.Sprite("Roadworks", go, "roadworks", -20, -46).gameObject, 0, 0, 8, 6).gameObject.AddComponent<NPCFlip>();
 
         // Cars on the road below the curb, driving west; the road's west end sends them back east.
         var traffic = Make.Obj("Traffic", go, 330, -72).AddComponent<CarSpawner>();
-        traffic.m_SpawnZone = Trigger(traffic.gameObject, 0, 0, 20, 8);
+        traffic.m_SpawnZone = Make.Trigger(traffic.gameObject, 0, 0, 20, 8);
         StreetDespawner("RoadEnd", go, -310, -72, 20, true).m_CarSpawner = traffic;
         StreetCar("Van", go, 120, -68, true);
         StreetCar("Taxi", go, 260, -76, false).gameObject.AddComponent<SpriteGhosting>().rate = 0.25f;
@@ -186,10 +185,10 @@ public static partial class Scenes
         string prefix = name.ToLower();
         var npc = Make.Sprite(name, prefabs, prefix + "_walk_0").gameObject.AddComponent<NPC>();
         npc.m_Animation = npc.gameObject.AddComponent<AnimatedSprite>();
-        npc.m_Animation.m_Animations = new[] { Frames(prefix, "idle", 1, true), Frames(prefix, "walk", 3, true) };
-        npc.m_Frames = Frames(prefix, "walk", 3, true).m_Frames;
+        npc.m_Animation.m_Animations = new[] { Make.Frames(prefix, "idle"), Make.Frames(prefix, "walk", 3) };
+        npc.m_Frames = npc.m_Animation.m_Animations[1].m_Frames;
         npc.gameObject.AddComponent<UpdateDepth>();
-        Trigger(npc.gameObject, 0, 0, 10, 4);
+        Make.Trigger(npc.gameObject, 0, 0, 10, 4);
         npc.gameObject.AddComponent<Rigidbody2D>();
         StreetAnimated(Make.Obj("Head", npc.gameObject, 0, 20), "bob");
         return npc.gameObject;
@@ -197,7 +196,7 @@ public static partial class Scenes
 
     static NPCDespawner StreetDespawner(string name, GameObject parent, float x, float y, float h, bool left)
     {
-        var despawner = Trigger(Make.Obj(name, parent, x, y), 0, 0, 10, h).gameObject.AddComponent<NPCDespawner>();
+        var despawner = Make.Trigger(Make.Obj(name, parent, x, y), 0, 0, 10, h).gameObject.AddComponent<NPCDespawner>();
         despawner.m_LeftSide = left;
         return despawner;
     }
@@ -209,7 +208,7 @@ public static partial class Scenes
         car.m_Sprite = sprite;
         car.m_TopLane = topLane;
         sprite.gameObject.AddComponent<UpdateDepth>();
-        Trigger(sprite.gameObject, 0, 0, 40, 6);
+        Make.Trigger(sprite.gameObject, 0, 0, 40, 6);
         sprite.gameObject.AddComponent<Rigidbody2D>();
         Make.Obj("Engine", sprite.gameObject).AddComponent<StudioEventEmitter>().Event = "event:/street/car_engine";
         return car;

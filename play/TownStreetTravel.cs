@@ -19,10 +19,10 @@ public static partial class Scenes
         // The shop door opens as the player comes near; the portal above its step leads in (and saves).
         var door = go.transform.Find("ShopDoor").gameObject;
         var animator = door.AddComponent<Animator>();
-        animator.AddClip(Event(Make.Clip("close", 0.3f), 0.3f, "Deactivate", "ShopDoorOpen"));
-        animator.AddClip(Event(Make.Clip("open", 0.3f), 0, "Activate", "ShopDoorOpen"));
+        animator.AddClip(Make.Event(Make.Clip("close", 0.3f), 0.3f, "Deactivate", "ShopDoorOpen"));
+        animator.AddClip(Make.Event(Make.Clip("open", 0.3f), 0, "Activate", "ShopDoorOpen"));
         door.AddComponent<Door>();
-        Trigger(door, 0, -10, 40, 24);
+        Make.Trigger(door, 0, -10, 40, 24);
         var shopDoor = Portal("StreetShopDoor", go, 220, -8, 0, 14);
         shopDoor.m_DoorSound = true;
         shopDoor.ForceSave = true;
@@ -31,19 +31,19 @@ public static partial class Scenes
         Hop("HopEast", go, -145, -35);
         var timetable = Make.Sprite("Timetable", go, "timetable", -215, -10).gameObject;
         timetable.AddComponent<Interactible>().m_Trigger = "read_timetable";
-        Trigger(timetable, 0, 0, 8, 20);
+        Make.Trigger(timetable, 0, 0, 8, 20);
 
         // The train: it comes, opens its door (the portal to Limbic is live while it is open), leaves.
         var train = Make.Obj("Train", go, -240, 10).AddComponent<Train>();
         train.doorAudio = "event:/effects/train_door";
         var car = Make.Obj("TrainCar", train.gameObject);
-        train.m_TrainAnimation = Make.Anim(car, Event(Make.Clip("trainTopCome", 1), 0, "Activate", "TrainBody"),
-            Event(Make.Clip("trainTopLeave", 1), 1, "Deactivate", "TrainBody"));
-        car.AddComponent<AnimationActivator>().targets.Add(Make.Sprite("TrainBody", car, "train", 0, 0, false).gameObject);
+        train.m_TrainAnimation = Make.Anim(car, Make.Event(Make.Clip("trainTopCome", 1), 0, "Activate", "TrainBody"),
+            Make.Event(Make.Clip("trainTopLeave", 1), 1, "Deactivate", "TrainBody"));
+        Make.Activator(car, Make.Sprite("TrainBody", car, "train", 0, 0, false).gameObject);
         var trainDoor = Make.Obj("TrainDoor", train.gameObject);
-        train.m_DoorAnimations = new[] { Make.Anim(trainDoor, Event(Make.Clip("trainDoorOpen", 0.3f), 0.3f, "Activate", "TrainDoorOpen"),
-            Event(Make.Clip("trainDoorClose", 0.3f), 0.3f, "Deactivate", "TrainDoorOpen")) };
-        trainDoor.AddComponent<AnimationActivator>().targets.Add(Make.Sprite("TrainDoorOpen", trainDoor, "train_door_open", 0, 0, false).gameObject);
+        train.m_DoorAnimations = new[] { Make.Anim(trainDoor, Make.Event(Make.Clip("trainDoorOpen", 0.3f), 0.3f, "Activate", "TrainDoorOpen"),
+            Make.Event(Make.Clip("trainDoorClose", 0.3f), 0.3f, "Deactivate", "TrainDoorOpen")) };
+        Make.Activator(trainDoor, Make.Sprite("TrainDoorOpen", trainDoor, "train_door_open", 0, 0, false).gameObject);
         var toLimbic = Portal("TrainPortal", go, -240, -8, 0, 14);
         toLimbic.m_TargetScene = "Limbic";
         toLimbic.m_TargetPortalName = "CouncilLoungeEntry";
@@ -54,22 +54,6 @@ public static partial class Scenes
         room.m_Portals = portals.ToArray();
     }
 
-    static AnimationClip Event(AnimationClip clip, float time, string function, string target)
-    {
-        clip.AddEvent(time, function, target);
-        return clip;
-    }
-
-    /// <summary>A trigger collider on go (centre offset x, y; size w x h).</summary>
-    static BoxCollider2D Trigger(GameObject go, float x, float y, float w, float h)
-    {
-        var box = go.AddComponent<BoxCollider2D>();
-        box.offset = new Vector2(x, y);
-        box.size = new Vector2(w, h);
-        box.isTrigger = true;
-        return box;
-    }
-
     /// <summary>
     /// A portal at (x, y): the player arrives there; its trigger (offset dx, dy) is one step away, so
     /// walking into it travels. The target is set by the caller.
@@ -77,14 +61,14 @@ public static partial class Scenes
     static RoomTrigger Portal(string name, GameObject room, float x, float y, float dx, float dy)
     {
         var portal = Make.Obj(name, room, x, y);
-        Trigger(portal, dx, dy, 20, 6);
+        Make.Trigger(portal, dx, dy, 20, 6);
         return portal.AddComponent<RoomTrigger>();
     }
 
     /// <summary>A HopTrigger landing at (x, -20), entered dx away from it.</summary>
     static void Hop(string name, GameObject room, float x, float dx)
     {
-        Trigger(Make.Obj(name, room, x, -20), dx, 0, 6, 88).gameObject.AddComponent<HopTrigger>();
+        Make.Trigger(Make.Obj(name, room, x, -20), dx, 0, 6, 88).gameObject.AddComponent<HopTrigger>();
     }
 
     /// <summary>
@@ -99,7 +83,7 @@ public static partial class Scenes
         lift.m_AnimationOpen = "liftOpen";
         lift.m_AnimationClose = "liftClose";
         lift.m_Interactible = go.AddComponent<Interactible>();
-        Trigger(go, 0, 10, 16, 20);
+        Make.Trigger(go, 0, 10, 16, 20);
         lift.m_Trigger = Make.Obj(name + "Trigger", go).AddComponent<RoomTrigger>();
         lift.m_OnTriggered = "use_lift";
         lift.m_CloseOnTrigger = lift;
