@@ -54,7 +54,8 @@ public class SaveGame : MonoBehaviour
     /// </summary>
     public void Load()
     {
-        SaveData data = JsonUtility.FromJson<SaveData>(Decrypt(PlayerPrefs.GetString(SaveKey), false));
+        SaveData data = SaveData.Create();
+        JsonUtility.FromJsonOverwrite(Decrypt(PlayerPrefs.GetString(SaveKey), false), data);
         Loading.TargetScene = data.targetScene;
         Loading.TargetPortal = data.targetPortal;
 

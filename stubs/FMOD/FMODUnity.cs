@@ -20,6 +20,9 @@ namespace FMODUnity
         static readonly Dictionary<string, BusState> buses = new Dictionary<string, BusState>();
         static readonly Dictionary<Guid, string> paths = new Dictionary<Guid, string>();
 
+        // A test's Engine.Reset starts the audio engine afresh too.
+        static RuntimeManager() => Engine.Resetting += () => { buses.Clear(); paths.Clear(); EventState.Playing.Clear(); };
+
         public static Bus GetBus(string path)
         {
             if (!buses.TryGetValue(path, out var b)) buses[path] = b = new BusState { path = path };
@@ -48,7 +51,7 @@ namespace FMODUnity
 
     public static class RuntimeUtils
     {
-        public static ATTRIBUTES_3D To3DAttributes(Vector3 position) => new ATTRIBUTES_3D { position = position };
+        public static ATTRIBUTES_3D To3DAttributes(Vector3 position) => new ATTRIBUTES_3D();
     }
 
     // Plays its Event when Play() is called, reusing one instance.

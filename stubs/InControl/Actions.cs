@@ -19,6 +19,8 @@ namespace InControl
 
         // The control's raw value this frame: 1/0 for keys, pos - neg for an axis.
         internal abstract float RawValue();
+        // Whether a binding went down this frame (from the keyboard's GetKeyDown), for a set that skipped frames.
+        internal abstract bool WentDown();
 
         public float Value { get { owner.Refresh(); return value; } }
         public bool IsPressed { get { owner.Refresh(); return pressed; } }
@@ -26,16 +28,18 @@ namespace InControl
         public bool WasRepeated { get { owner.Refresh(); return repeated; } }
         public static implicit operator bool(OneAxisInputControl c) => c.IsPressed;
 
-        // Called once per frame by the set. Repeats are timed in unscaled time from the frame it went down.
-        internal void Update(int frame)
+        // Called by the set on the first read of a frame; skipped: the set was not read last frame, so
+        // the state it has is older. Repeats are timed in unscaled time from the frame it went down.
+        internal void Update(int frame, bool skipped)
         {
             float raw = RawValue();
-            if (raw == 0) cleared = false;
+            bool wentDown = skipped && WentDown();
+            if (raw == 0 || wentDown) cleared = false;
             if (cleared) raw = 0;
             bool down = raw != 0;
-            wasPressed = down && !pressed;
+            wasPressed = down && (skipped ? wentDown : !pressed);
             repeated = wasPressed;
-            if (wasPressed)
+            if (wasPressed || down && !pressed)
             {
                 downFrame = frame;
                 nextRepeat = FirstRepeatDelay;
@@ -62,7 +66,7 @@ namespace InControl
     public class PlayerAction : OneAxisInputControl
     {
         readonly List<BindingSource> bindings = new List<BindingSource>();
-        public string Name { get; }
+        internal string Name { get; }
         public ReadOnlyCollection<BindingSource> UnfilteredBindings { get; }
 
         internal PlayerAction(string name)
@@ -76,6 +80,7 @@ namespace InControl
         public void AddDefaultBinding(Mouse control) => bindings.Add(new MouseBindingSource(control));
 
         internal override float RawValue() => bindings.Exists(b => b.IsHeld()) ? 1 : 0;
+        internal override bool WentDown() => bindings.Exists(b => b.WentDown());
     }
 
     public class PlayerOneAxisAction : OneAxisInputControl
@@ -83,6 +88,7 @@ namespace InControl
         readonly PlayerAction negative, positive;
         internal PlayerOneAxisAction(PlayerAction negative, PlayerAction positive) { this.negative = negative; this.positive = positive; }
         internal override float RawValue() => positive.Value - negative.Value;
+        internal override bool WentDown() => positive.WasPressed || negative.WasPressed;
     }
 
     // Four actions as one stick; the input module reads its parts.
@@ -110,8 +116,9 @@ namespace InControl
         internal void Refresh()
         {
             if (frame == Engine.Frame) return;
+            bool skipped = frame != Engine.Frame - 1;
             frame = Engine.Frame;
-            foreach (var c in controls) c.Update(frame);
+            foreach (var c in controls) c.Update(frame, skipped);
         }
 
         T Add<T>(T control) where T : OneAxisInputControl

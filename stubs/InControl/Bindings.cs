@@ -8,6 +8,7 @@ namespace InControl
     public abstract class BindingSource
     {
         internal abstract bool IsHeld();
+        internal virtual bool WentDown() => false;
     }
 
     // Keys that must all be held together.
@@ -22,6 +23,8 @@ namespace InControl
         }
         public Key GetInclude(int index) => keys[index];
         internal bool IsHeld() => codes.Length > 0 && Array.TrueForAll(codes, Input.GetKey);
+        // Just down: all held, and at least one went down this frame.
+        internal bool WentDown() => IsHeld() && Array.Exists(codes, Input.GetKeyDown);
     }
 
     public class KeyBindingSource : BindingSource
@@ -29,6 +32,7 @@ namespace InControl
         public KeyCombo Control { get; }
         internal KeyBindingSource(Key[] keys) { Control = new KeyCombo(keys); }
         internal override bool IsHeld() => Control.IsHeld();
+        internal override bool WentDown() => Control.WentDown();
     }
 
     public class DeviceBindingSource : BindingSource

@@ -1,6 +1,6 @@
 // Stand-in for InControl's InControlInputModule: on the EventSystem object, it drives UI selection
 // from the game's actions each frame. Submit clicks the selected Button; a move (press or repeat) goes to
-// the selected object's move handlers and then to the Selectable's explicit neighbour. The game has no
+// the selected object's EventTrigger and then to the Selectable's explicit neighbour. The game has no
 // cancel handlers, so CancelAction is only kept.
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -33,9 +33,8 @@ namespace InControl
             if (x == 0 && y == 0) return;
             var dir = x < 0 ? MoveDirection.Left : x > 0 ? MoveDirection.Right : y > 0 ? MoveDirection.Up : MoveDirection.Down;
 
-            var data = new AxisEventData(es) { moveDir = dir };
-            foreach (var handler in selected.transform.GetComponentsInChildren<IMoveHandler>())
-                if (handler is Behaviour b && b.gameObject == selected && b.enabled) handler.OnMove(data);
+            var trigger = selected.GetComponent<EventTrigger>();
+            if (trigger != null && trigger.enabled) trigger.OnMove(new AxisEventData { moveDir = dir });
 
             var selectable = selected.GetComponent<Selectable>();
             if (selectable == null) return;

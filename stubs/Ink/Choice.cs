@@ -3,7 +3,7 @@ namespace Ink.Runtime
 {
     public class Choice
     {
-        public string text { get; set; }
-        public int index { get; set; }
+        public string text { get; internal set; }
+        public int index { get; internal set; }
     }
 }

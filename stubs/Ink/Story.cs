@@ -30,18 +30,18 @@ namespace Ink.Runtime
         }
 
         public StoryState state { get; }
-        public bool canContinue => Get(story, "canContinue").AsBoolean();
+        public bool canContinue => story.Get("canContinue").AsBoolean();
         public string Continue() => Call(story, "Continue").AsString();
         public void ChooseChoiceIndex(int choiceIdx) => Call(story, "ChooseChoiceIndex", choiceIdx);
         public void ChoosePathString(string path) => Call(story, "ChoosePathString", path);
-        public Container mainContentContainer => main ??= new Container(this, Get(story, "mainContentContainer"));
+        public Container mainContentContainer => main ??= new Container(this, story.Get("mainContentContainer"));
 
         public List<string> currentTags
         {
             get
             {
                 var tags = new List<string>();
-                foreach (var t in Get(story, "currentTags").AsArray()) tags.Add(t.AsString());
+                foreach (var t in story.Get("currentTags").AsArray()) tags.Add(t.AsString());
                 return tags;
             }
         }
@@ -51,8 +51,8 @@ namespace Ink.Runtime
             get
             {
                 var choices = new List<Choice>();
-                foreach (var c in Get(story, "currentChoices").AsArray())
-                    choices.Add(new Choice { text = Get(c, "text").AsString(), index = (int)Get(c, "index").AsNumber() });
+                foreach (var c in story.Get("currentChoices").AsArray())
+                    choices.Add(new Choice { text = c.Get("text").AsString(), index = (int)c.Get("index").AsNumber() });
                 return choices;
             }
         }
@@ -73,40 +73,23 @@ namespace Ink.Runtime
         {
             if (v.IsNull() || v.IsUndefined()) return default;
             if (typeof(T) == typeof(string)) return (T)(object)TypeConverter.ToString(v);
-            if (v.IsString()) throw new StoryException($"external function argument \"{v}\" is a string, not {typeof(T).Name}");
+            if (v.IsString()) throw new InvalidCastException($"external function argument \"{v}\" is a string, not {typeof(T).Name}");
             return (T)Convert.ChangeType(v.ToObject(), typeof(T), CultureInfo.InvariantCulture);
         }
 
-        // Every call into inkjs goes through here, so that ink's errors come out as StoryException.
-        internal JsValue Get(JsValue obj, string name)
-        {
-            try { return obj.Get(name); }
-            catch (JavaScriptException e) { throw new StoryException(e.Message); }
-        }
+        // ink's errors come out as Jint's JavaScriptException, with ink's message.
+        internal JsValue Call(JsValue obj, string method, params JsValue[] args) => Invoke(obj.Get(method), obj, args);
+        JsValue Invoke(JsValue fn, JsValue self, params JsValue[] args) => js.Invoke(fn, self, args);
 
-        internal JsValue Call(JsValue obj, string method, params JsValue[] args) => Invoke(Get(obj, method), obj, args);
-
-        JsValue Invoke(JsValue fn, JsValue self, params JsValue[] args)
-        {
-            try { return js.Invoke(fn, self, args); }
-            catch (JavaScriptException e) { throw new StoryException(e.Message); }
-        }
-
-        internal JsValue StateObject => Get(story, "state");
+        internal JsValue StateObject => story.Get("state");
 
         internal Dictionary<string, Container> NamedContent(JsValue container)
         {
             var named = new Dictionary<string, Container>();
-            var map = Get(container, "namedContent");
+            var map = container.Get("namedContent");
             foreach (var k in Invoke(keys, JsValue.Undefined, map).AsArray())
                 named[k.AsString()] = new Container(this, Call(map, "get", k));
             return named;
         }
-    }
-
-    // Stands in for Ink.Runtime.StoryException: an error the ink story raised, with ink's message.
-    public class StoryException : Exception
-    {
-        public StoryException(string message) : base(message) { }
     }
 }

@@ -11,13 +11,12 @@ namespace UnityEngine
         public float speed = 1;
         internal readonly AnimationClip clip;
         internal AnimationState(AnimationClip clip) { this.clip = clip; }
-        internal string name => clip.name;
     }
 
     public class Animation : Behaviour, IEnumerable
     {
         public bool playAutomatically = true;
-        public AnimationClip clip;
+        AnimationClip clip;
         List<AnimationClip> m_Clips = new List<AnimationClip>();
         // Play state is not copied by Instantiate: a clone starts afresh.
         [NonSerialized] List<AnimationState> m_States;
@@ -64,6 +63,11 @@ namespace UnityEngine
         public void Stop()
         {
             m_Queue.Clear();
+            Clear();
+        }
+
+        void Clear()
+        {
             m_Playing = null;
             m_Time = null;
             m_Gen++;
@@ -89,9 +93,7 @@ namespace UnityEngine
             int gen = m_Gen;
             m_Time.Advance(Time.deltaTime * m_Playing.speed, gameObject, () => gen != m_Gen);
             if (gen != m_Gen || m_Playing.clip.isLooping || m_Time.time < m_Playing.clip.length) return;
-            m_Playing = null;
-            m_Time = null;
-            m_Gen++;
+            Clear();
             if (m_Queue.Count == 0) return;
             AnimationState next = m_Queue[0];
             m_Queue.RemoveAt(0);

@@ -17,7 +17,7 @@ namespace UnityEngine
         // Play state and parameters are not copied by Instantiate: a clone starts afresh.
         [NonSerialized] Dictionary<string, float> m_Floats = new Dictionary<string, float>();
         [NonSerialized] ClipTime m_State;
-        [NonSerialized] bool m_On, m_Asked;
+        [NonSerialized] bool m_Asked;
         [NonSerialized] int m_Gen;
 
         public void AddClip(AnimationClip clip) => m_Clips.Add(clip);
@@ -46,7 +46,7 @@ namespace UnityEngine
             if (fromStart && m_State != null && m_State.clip == c && (c.isLooping || m_State.time < c.length)) return;
             m_State = new ClipTime(c, fromStart ? 0 : normalizedTime * Math.Max(c.length, 0.0001f));
             m_Gen++;
-            if (!m_On) m_Asked = true;
+            if (!live) m_Asked = true;
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
@@ -60,14 +60,13 @@ namespace UnityEngine
         // Becoming enabled starts the default (first) state, unless a Play came while disabled.
         internal override void EngineOnEnable()
         {
-            m_On = true;
             if (!m_Asked || m_State == null)
                 m_State = m_Clips.Count > 0 ? new ClipTime(m_Clips[0], 0) : null;
             m_Asked = false;
             m_Gen++;
         }
 
-        internal override void EngineOnDisable() { m_On = false; m_Asked = false; }
+        internal override void EngineOnDisable() => m_Asked = false;
 
         internal override void EngineUpdate()
         {

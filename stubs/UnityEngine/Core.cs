@@ -97,8 +97,7 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var req in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-                    if (req != null && !components.Any(c => req.IsInstanceOfType(c))) AddComponent(req);
+                if (!components.Any(c => r.m_Type0.IsInstanceOfType(c))) AddComponent(r.m_Type0);
             if (type == typeof(RectTransform) && !(transform is RectTransform))
             {
                 var rt = new RectTransform();

@@ -73,7 +73,7 @@ namespace UnityEngine
         {
             for (Type t = from.GetType(); t != null && t != stop && t != typeof(object); t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (!f.IsNotSerialized) f.SetValue(to, CopyValue(f.GetValue(from), map));
+                    if (!f.IsDefined(typeof(NonSerializedAttribute))) f.SetValue(to, CopyValue(f.GetValue(from), map));
         }
 
         // Objects inside the clone are remapped; lists, arrays, dictionaries and [Serializable] classes are copied.

@@ -10,7 +10,7 @@ namespace UnityEngine
     {
         internal MonoBehaviour owner;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-        internal bool done, endOfFrame;
+        internal bool done;
         internal int lastFrame, eofFrame;
         internal object wait;
         internal double until;
@@ -65,8 +65,7 @@ namespace UnityEngine
                 object y = top.Current;
                 if (y is IEnumerator nested) { c.stack.Push(nested); continue; }
                 c.wait = y;
-                c.endOfFrame = y is WaitForEndOfFrame;
-                if (c.endOfFrame) c.eofFrame = inEofPhase ? Engine.Frame + 1 : Engine.Frame;
+                if (y is WaitForEndOfFrame) c.eofFrame = inEofPhase ? Engine.Frame + 1 : Engine.Frame;
                 if (y is WaitForSeconds ws) c.until = Time.timeAsDouble + ws.seconds;
                 if (y is WaitForSecondsRealtime wr) c.until = Time.realtime + wr.seconds;
                 return;
@@ -90,7 +89,7 @@ namespace UnityEngine
             inEofPhase = endOfFrame;
             foreach (var c in all.ToArray())
             {
-                if (c.done || c.endOfFrame != endOfFrame) continue;
+                if (c.done || (c.wait is WaitForEndOfFrame) != endOfFrame) continue;
                 if (endOfFrame ? c.eofFrame <= Engine.Frame : Ready(c)) Advance(c);
             }
             inEofPhase = false;
@@ -136,22 +135,19 @@ namespace UnityEngine
     public static class Input
     {
         static readonly Dictionary<KeyCode, int> remaining = new Dictionary<KeyCode, int>();
-        static readonly List<(KeyCode, int)> pending = new List<(KeyCode, int)>();
         static HashSet<KeyCode> held = new HashSet<KeyCode>(), prev = new HashSet<KeyCode>();
 
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => held.Contains(key) && !prev.Contains(key);
 
-        internal static void Press(KeyCode key, int frames) => pending.Add((key, frames));
+        internal static void Press(KeyCode key, int frames) => remaining[key] = Math.Max(frames, remaining.GetValueOrDefault(key));
         internal static void NextFrame()
         {
             prev = held;
-            foreach (var (k, n) in pending) remaining[k] = Math.Max(n, remaining.GetValueOrDefault(k));
-            pending.Clear();
             held = new HashSet<KeyCode>(remaining.Where(p => p.Value > 0).Select(p => p.Key));
             foreach (var k in held) remaining[k]--;
         }
-        internal static void Reset() { remaining.Clear(); pending.Clear(); held.Clear(); prev.Clear(); }
+        internal static void Reset() { remaining.Clear(); held.Clear(); prev.Clear(); }
     }
 
     public static class Debug
@@ -177,11 +173,11 @@ namespace UnityEngine
 
     [AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-    [AttributeUsage(AttributeTargets.Class)] public class CreateAssetMenuAttribute : Attribute { public string fileName, menuName; public int order; }
+    [AttributeUsage(AttributeTargets.Class)] public class CreateAssetMenuAttribute : Attribute { public string menuName; }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1, m_Type2;
+        internal readonly Type m_Type0;
         public RequireComponent(Type t) { m_Type0 = t; }
     }
 }

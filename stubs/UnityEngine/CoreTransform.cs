@@ -7,13 +7,12 @@ namespace UnityEngine
     {
         internal readonly List<Transform> children = new List<Transform>();
         internal Transform parentField;
-        Vector3 _localPosition, _localScale = Vector3.one;
 
-        public Transform parent { get => parentField; set => SetParent(value); }
+        public Transform parent => parentField;
         public int childCount => children.Count;
         public Transform GetChild(int i) => children[i];
-        public virtual Vector3 localPosition { get => _localPosition; set => _localPosition = value; }
-        public Vector3 localScale { get => _localScale; set => _localScale = value; }
+        public Vector3 localPosition { get; set; }
+        public Vector3 localScale { get; set; } = Vector3.one;
 
         internal Vector3 lossyScale => parentField == null ? localScale : Vector3.Scale(parentField.lossyScale, localScale);
 
@@ -73,7 +72,7 @@ namespace UnityEngine
         // Hands parent, children and local values to a replacement transform (AddComponent<RectTransform>).
         internal void MoveTo(Transform t)
         {
-            t._localPosition = _localPosition; t._localScale = _localScale;
+            t.localPosition = localPosition; t.localScale = localScale;
             t.parentField = parentField;
             if (parentField != null) parentField.children[parentField.children.IndexOf(this)] = t;
             foreach (var c in children) { c.parentField = t; t.children.Add(c); }

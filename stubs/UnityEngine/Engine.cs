@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("FMOD")] // FMOD clears its state on Engine.Resetting
+
 namespace UnityEngine
 {
     public static class Engine
@@ -15,7 +17,7 @@ namespace UnityEngine
         static int pendingScene = -1;
         internal static int sleepDepth; // > 0 while a builder or Instantiate runs: nothing wakes
         internal static string activeScene = "";
-        internal static event Action Resetting; // for other stand-ins' static state
+        internal static event Action Resetting; // FMOD's static state
 
         public static int Frame { get; private set; }
         public static bool QuitRequested { get; internal set; }
@@ -41,8 +43,8 @@ namespace UnityEngine
 
         public static void Reset()
         {
-            foreach (var go in objects.ToList()) if (!go.destroyed && go.transform.parent == null) DestroyGameObject(go);
-            objects.Clear(); comps.Clear(); pendingDestroy.Clear(); scenes.Clear(); Coroutines.all.Clear();
+            DestroyRoots(true);
+            pendingDestroy.Clear(); scenes.Clear(); Coroutines.all.Clear();
             pendingScene = -1; sleepDepth = 0; activeScene = ""; Frame = 0; QuitRequested = false;
             Time.Reset(); Input.Reset(); PlayerPrefs.Reset(); Physics2D.Reset();
             Random.rng = new System.Random(0);
@@ -69,8 +71,7 @@ namespace UnityEngine
             var due = pendingDestroy.Where(p => p.at <= Time.timeAsDouble + 1e-6).ToList();
             pendingDestroy.RemoveAll(due.Contains);
             foreach (var p in due) DestroyNow(p.o);
-            objects.RemoveAll(o => o.destroyed);
-            comps.RemoveAll(c => c.destroyed);
+            Sweep();
             Coroutines.all.RemoveAll(c => c.done);
             if (pendingScene >= 0) LoadScene();
         }
@@ -86,20 +87,33 @@ namespace UnityEngine
         {
             var (name, build) = scenes[pendingScene];
             pendingScene = -1;
-            foreach (var go in objects.ToList())
-                if (!go.destroyed && go.transform.parent == null && !go.dontDestroy) DestroyGameObject(go);
-            objects.RemoveAll(o => o.destroyed);
-            comps.RemoveAll(c => c.destroyed);
+            DestroyRoots(false);
             activeScene = name;
             sleepDepth++;
             try { build(); } finally { sleepDepth--; }
             WakeAll();
         }
 
+        // Destroys every root object (but those marked DontDestroyOnLoad unless all), then forgets them.
+        static void DestroyRoots(bool all)
+        {
+            foreach (var go in objects.ToList())
+                if (!go.destroyed && go.transform.parent == null && (all || !go.dontDestroy)) DestroyGameObject(go);
+            Sweep();
+        }
+        static void Sweep()
+        {
+            objects.RemoveAll(o => o.destroyed);
+            comps.RemoveAll(c => c.destroyed);
+        }
+
         // ---- registration and waking ----
         internal static void Register(GameObject go) => objects.Add(go);
         internal static void RegisterComponent(Component c) => comps.Add(c);
         internal static IEnumerable<T> ComponentsOf<T>() where T : Component => comps.OfType<T>().Where(c => !c.destroyed);
+        // Camera.main, EventSystem.current: the first active object whose T is enabled.
+        internal static T FirstEnabled<T>() where T : Behaviour => AllObjects().Where(o => o.activeInHierarchy)
+            .Select(o => o.GetComponent<T>()).FirstOrDefault(c => c != null && c.enabled);
 
         // Awake then OnEnable for every active object not yet awake, parents first, in creation order.
         internal static void WakeAll()

@@ -22,13 +22,21 @@ namespace UnityEngine
             return Encoding.UTF8.GetString(ms.ToArray());
         }
 
-        // Also accepts ScriptableObject types (filled like FromJsonOverwrite on a new instance).
+        // As Unity's: a UnityEngine.Object (MonoBehaviour, ScriptableObject) is only filled in place, by FromJsonOverwrite.
         public static T FromJson<T>(string json)
         {
+            if (typeof(Object).IsAssignableFrom(typeof(T)))
+                throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + typeof(T).Name + ".'");
             if (string.IsNullOrEmpty(json)) return default;
             object o = Activator.CreateInstance(typeof(T), true);
-            using (var doc = JsonDocument.Parse(json)) ReadObject(doc.RootElement, o);
+            FromJsonOverwrite(json, o);
             return (T)o;
+        }
+
+        public static void FromJsonOverwrite(string json, object objectToOverwrite)
+        {
+            if (string.IsNullOrEmpty(json)) return;
+            using (var doc = JsonDocument.Parse(json)) ReadObject(doc.RootElement, objectToOverwrite);
         }
 
         static readonly Type[] engineBases = { typeof(object), typeof(Object), typeof(ScriptableObject), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour), typeof(ValueType) };
@@ -39,7 +47,7 @@ namespace UnityEngine
             var levels = new List<Type>();
             for (Type t = type; t != null && !engineBases.Contains(t); t = t.BaseType) levels.Insert(0, t);
             return levels.SelectMany(t => t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                .Where(f => (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsNotSerialized && !f.IsInitOnly && Serializable(f.FieldType));
+                .Where(f => (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(NonSerializedAttribute)) && !f.IsInitOnly && Serializable(f.FieldType));
         }
 
         static bool Serializable(Type t)

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: 2D colliders, Rigidbody2D, overlap queries and trigger messages (no dynamics).
+// Stand-in for the Unity engine: 2D box colliders, Rigidbody2D, overlap queries and trigger messages (no dynamics).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,8 +18,7 @@ namespace UnityEngine
             get { Vector3 s = transform.lossyScale; return (Vector2)transform.position + new Vector2(offset.x * s.x, offset.y * s.y); }
         }
         internal virtual Vector2 HalfSize => Vector2.zero;
-        internal virtual float Radius => -1; // < 0: a box
-        public bool OverlapPoint(Vector2 p) => Physics2D.Hits(this) && Physics2D.Overlap(this, p, Vector2.zero, 0);
+        public bool OverlapPoint(Vector2 p) => Physics2D.Hits(this) && Physics2D.Overlap(this, p, Vector2.zero);
     }
 
     public class BoxCollider2D : Collider2D
@@ -29,12 +28,6 @@ namespace UnityEngine
         {
             get { Vector3 s = transform.lossyScale; return new Vector2(Math.Abs(size.x * s.x), Math.Abs(size.y * s.y)) / 2; }
         }
-    }
-
-    public class CircleCollider2D : Collider2D
-    {
-        public float radius = 0.5f;
-        internal override float Radius { get { Vector3 s = transform.lossyScale; return radius * Math.Max(Math.Abs(s.x), Math.Abs(s.y)); } }
     }
 
     public class Rigidbody2D : Component
@@ -50,27 +43,20 @@ namespace UnityEngine
         internal static bool Hits(Collider2D c) => c.Usable && (queriesHitTriggers || !c.isTrigger);
         static IEnumerable<Collider2D> Queryable() => Engine.ComponentsOf<Collider2D>().Where(Hits);
 
-        public static Collider2D[] OverlapCircleAll(Vector2 point, float radius) =>
-            Queryable().Where(c => Overlap(c, point, Vector2.zero, radius)).ToArray();
+        // A circle against each collider's box: the box's nearest point to p lies within the radius.
+        public static Collider2D[] OverlapCircleAll(Vector2 p, float radius) =>
+            Queryable().Where(c =>
+            {
+                Vector2 b = c.Center, h = c.HalfSize;
+                var nearest = new Vector2(Mathf.Clamp(p.x, b.x - h.x, b.x + h.x), Mathf.Clamp(p.y, b.y - h.y, b.y + h.y));
+                return Vector2.Distance(nearest, p) <= radius;
+            }).ToArray();
         public static Collider2D OverlapBox(Vector2 point, Vector2 size, float angle) =>
-            Queryable().FirstOrDefault(c => Overlap(c, point, size / 2, -1));
+            Queryable().FirstOrDefault(c => Overlap(c, point, size / 2));
 
-        // Does collider c overlap a box (r < 0, half size h) or a circle (radius r) centred on p?
-        internal static bool Overlap(Collider2D c, Vector2 p, Vector2 h, float r)
-        {
-            if (c.Radius < 0 && r < 0) return BoxBox(c.Center, c.HalfSize, p, h);
-            if (c.Radius < 0) return BoxCircle(c.Center, c.HalfSize, p, r);
-            if (r < 0) return BoxCircle(p, h, c.Center, c.Radius);
-            return Vector2.Distance(c.Center, p) <= c.Radius + r;
-        }
-        static bool BoxBox(Vector2 a, Vector2 ah, Vector2 b, Vector2 bh) =>
-            Math.Abs(a.x - b.x) <= ah.x + bh.x && Math.Abs(a.y - b.y) <= ah.y + bh.y;
-        static bool BoxCircle(Vector2 b, Vector2 h, Vector2 p, float r)
-        {
-            var nearest = new Vector2(Mathf.Clamp(p.x, b.x - h.x, b.x + h.x), Mathf.Clamp(p.y, b.y - h.y, b.y + h.y));
-            return Vector2.Distance(nearest, p) <= r;
-        }
-        static bool Overlap(Collider2D a, Collider2D b) => b.Radius < 0 ? Overlap(a, b.Center, b.HalfSize, -1) : Overlap(a, b.Center, Vector2.zero, b.Radius);
+        // Does collider c's box overlap a box of half size h centred on p?
+        internal static bool Overlap(Collider2D c, Vector2 p, Vector2 h) =>
+            Math.Abs(c.Center.x - p.x) <= c.HalfSize.x + h.x && Math.Abs(c.Center.y - p.y) <= c.HalfSize.y + h.y;
 
         // Each frame: trigger enter/exit between a collider with a Rigidbody2D (on it or a parent) and a trigger.
         internal static void Step()
@@ -81,7 +67,7 @@ namespace UnityEngine
             {
                 if (a.GetComponentInParent<Rigidbody2D>() == null) continue;
                 foreach (var b in all)
-                    if (b.gameObject != a.gameObject && (a.isTrigger || b.isTrigger) && Overlap(a, b))
+                    if (b.gameObject != a.gameObject && (a.isTrigger || b.isTrigger) && Overlap(a, b.Center, b.HalfSize))
                         now.Add(a.id < b.id ? (a, b) : (b, a));
             }
             var ended = touching.Where(p => !now.Contains(p)).OrderBy(p => p.Item1.id).ThenBy(p => p.Item2.id).ToList();

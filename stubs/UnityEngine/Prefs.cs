@@ -12,8 +12,7 @@ namespace UnityEngine
         internal static string path;
 
         public static void SetString(string key, string value) => values[key] = value ?? "";
-        public static string GetString(string key) => GetString(key, "");
-        public static string GetString(string key, string defaultValue) => values.TryGetValue(key, out var v) ? v : defaultValue;
+        public static string GetString(string key) => values.TryGetValue(key, out var v) ? v : "";
         public static bool HasKey(string key) => values.ContainsKey(key);
         public static void Save()
         {

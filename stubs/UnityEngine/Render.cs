@@ -1,7 +1,5 @@
 // Stands in for the Unity engine (and Standard Assets' Grayscale): renderers, sprites, cameras and
 // gizmos draw nothing; they keep the values set on them.
-using System.Linq;
-
 namespace UnityEngine
 {
     public class Sprite : Object
@@ -31,8 +29,7 @@ namespace UnityEngine
         public float aspect = 16f / 9f;
         public float orthographicSize = 5;
 
-        public static Camera main => Engine.AllObjects().Where(o => o.activeInHierarchy)
-            .Select(o => o.GetComponent<Camera>()).FirstOrDefault(c => c != null && c.enabled);
+        public static Camera main => Engine.FirstEnabled<Camera>();
     }
 
     public class Canvas : Behaviour { }

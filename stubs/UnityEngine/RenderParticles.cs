@@ -8,7 +8,7 @@ namespace UnityEngine
     {
         public struct MinMaxCurve
         {
-            public float constantMin, constantMax;
+            internal float constantMin, constantMax;
             public MinMaxCurve(float min, float max) { constantMin = min; constantMax = max; }
         }
 

@@ -19,7 +19,7 @@ namespace UnityEngine.Events
 namespace UnityEngine.UI
 {
     [RequireComponent(typeof(RectTransform))]
-    public class Graphic : EventSystems.UIBehaviour
+    public class Graphic : MonoBehaviour
     {
         public Color color = Color.white;
         public RectTransform rectTransform => transform as RectTransform;
@@ -38,7 +38,7 @@ namespace UnityEngine.UI
     }
 
     [RequireComponent(typeof(RectTransform))]
-    public class Selectable : EventSystems.UIBehaviour
+    public class Selectable : MonoBehaviour
     {
         public bool interactable = true;
         // Explicit navigation, set by the scene (the start).
