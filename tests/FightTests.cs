@@ -1,11 +1,10 @@
 // Jobs 16, 17 and 21: the fights in Town's Ring (Masta: an EnemyConfig, smak talk) and Yard (Thug: a
 // CombatPatternConfig, orb spawners), then the rules a fight rests on. Each test loads its fight
 // room as the debug menu would (a story point) and plays it with keys.
-using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
+using static GameRun;
 using Direction = CombatAction.CombatActionDirection;
 
 public class FightTests
@@ -13,22 +12,9 @@ public class FightTests
     /// <summary>Loads Town/ROOMStart with Ch1Intro current; returns once the room's Combat woke.</summary>
     static GameRun Load(string room)
     {
-        var run = new GameRun();
-        Loading.LoadFromPoint(new Settings.StoryPoint { name = room, sceneRoom = "Town/" + room + "Start", questKnot = "Ch1Intro" });
-        Until(run, () => Combat.Instance != null);
+        var run = StartAt("Town/" + room + "Start", "Ch1Intro");
+        run.Until(() => Combat.Instance != null);
         return run;
-    }
-
-    /// <summary>Steps frames (calling each first) until done; Space closes each line shown in full.</summary>
-    static void Until(GameRun run, Func<bool> done, int max = 3000, Action each = null)
-    {
-        for (int i = 0; i < max && !done(); i++)
-        {
-            if (Game.Instance != null && Game.UI.m_Message.isVisible && Game.UI.m_Message.textType.shownFullText()) Engine.Press(KeyCode.Space);
-            else each?.Invoke();
-            run.Frames(1);
-        }
-        Assert.True(done(), run.Tail());
     }
 
     /// <summary>A strike from above on tile, the parry key pressed just before or not; its dagger clip lands it.</summary>
@@ -48,7 +34,7 @@ public class FightTests
         var enemy = combat.enemy;
         int striking = 0, combo = 0, wait = 0;
         // Parry each strike, dodge the ultimate, attack on the player's turn (Up, Up, A first), ultra when full.
-        Until(run, () => player.state == CombatPlayer.State.VICTORY, 6000, () =>
+        run.Until(() => player.state == CombatPlayer.State.VICTORY, 6000, () =>
         {
             striking = enemy.state == CombatEnemy.State.ATTACK_STAB || enemy.state == CombatEnemy.State.ATTACK_STAB_HEAVY
                 || enemy.state == CombatEnemy.State.ATTACK_FRENZY ? striking + 1 : 0;
@@ -75,7 +61,7 @@ public class FightTests
         Assert.Equal("wrap", Game.UI.m_CombatUI.smakTalkWord.sprite.name);
 
         var victory = Game.UI.m_CombatUI.m_CombatVictory;
-        Until(run, () => victory.Continue.activeSelf, 400);
+        run.Until(() => victory.Continue.activeSelf, 400);
         Assert.Equal("victory_masta", victory.m_VictoryImage.sprite.name);
         run.Press(KeyCode.Space, 5);
         Assert.Contains("TRIGGER combat_win", run.Log);
@@ -87,26 +73,26 @@ public class FightTests
     {
         using var run = Load("Ring");
         var combat = Combat.Instance;
-        Until(run, () => combat.enemy.state == CombatEnemy.State.ATTACK_ULT);
-        Until(run, () => combat.player.state == CombatPlayer.State.PAIN);
+        run.Until(() => combat.enemy.state == CombatEnemy.State.ATTACK_ULT);
+        run.Until(() => combat.player.state == CombatPlayer.State.PAIN);
         Assert.Equal(1, combat.player.hp);
         Assert.Contains(Game.UI.m_CombatUI.m_DamagePopupContainer.GetComponentsInChildren<Popup>(), p => p.Textfield.text.Length > 0);
         var over = Game.UI.m_CombatUI.m_CombatGameOver;
-        Until(run, () => over.MenuContents.activeInHierarchy, 1000);
+        run.Until(() => over.MenuContents.activeInHierarchy, 1000);
         Assert.Contains("TRIGGER combat_lost", run.Log);
         run.Press(KeyCode.RightArrow, 5);
         Assert.Equal(over.m_MenuOptions[1].rectTransform.anchoredPosition, over.m_MenuFocus.rectTransform.anchoredPosition);
         run.Press(KeyCode.LeftArrow, 5);
         run.Press(KeyCode.Space, 1);
-        Until(run, () => Combat.Instance != null && !ReferenceEquals(Combat.Instance, combat), 200);
+        run.Until(() => Combat.Instance != null && !ReferenceEquals(Combat.Instance, combat), 200);
         Assert.Contains("COMBAT RETRY", run.Log);
         Assert.Equal("Ring", RoomList.currentRoom.name);
 
         Game.SaveData.healthBonus = -90;    // 6 HP: the first strike ends the retried fight
-        Until(run, () => over.MenuContents.activeInHierarchy, 2000);
+        run.Until(() => over.MenuContents.activeInHierarchy, 2000);
         run.Press(KeyCode.RightArrow, 5);
         run.Press(KeyCode.Space, 5);
-        Assert.Equal("Title", SceneManager.GetActiveScene().name);
+        Assert.Equal("Title", Scene);
     }
 
     [Fact]
@@ -117,16 +103,16 @@ public class FightTests
         var player = combat.player;
         run.Frames(2);
         var lane0 = combat.spawners.Find(s => s.LanePosition == 0);
-        Until(run, () => combat.transform.Find("InfectionDepress") != null, 600);   // the lane-2 orb landed on tile 2
-        Until(run, () => lane0.SpawnedObjectHittable != null);
+        run.Until(() => combat.transform.Find("InfectionDepress") != null, 600);   // the lane-2 orb landed on tile 2
+        run.Until(() => lane0.SpawnedObjectHittable != null);
         for (int i = 0; i < 2; i++)
         {
-            Until(run, () => player.state == CombatPlayer.State.IDLE);
+            run.Until(() => player.state == CombatPlayer.State.IDLE);
             run.Press(KeyCode.A, 40);     // an energy blast down lane 0: 2 damage, the orb has 3 HP
         }
         Assert.Contains("HIT OrbDepress", run.Log);
         Assert.Contains("DESTROYED OrbDepress", run.Log);
-        Until(run, () => player.state == CombatPlayer.State.IDLE);
+        run.Until(() => player.state == CombatPlayer.State.IDLE);
         run.Press(KeyCode.DownArrow, 20); // onto the infected tile
         Assert.True(player.IsDepressed());
         Assert.Null(combat.transform.Find("InfectionDepress"));
@@ -164,7 +150,7 @@ public class FightTests
     {
         using var run = Load("Yard");
         var enemy = Combat.Instance.enemy;
-        Until(run, () => enemy.state == CombatEnemy.State.IDLE && enemy.StageIndex == 0);
+        run.Until(() => enemy.state == CombatEnemy.State.IDLE && enemy.StageIndex == 0);
         enemy.onHit(20);    // 20, or 28 as a critical: under stage 1's 30
         run.Frames(1);
         Assert.Equal(0, enemy.StageIndex);
@@ -187,8 +173,8 @@ public class FightTests
         Assert.Equal(Combat.State.ENEMY_TURN, combat.state);
         Strike(run, true, 0);
         Assert.Contains("TRIGGER enemy_guard_broken", run.Log);
-        Until(run, () => combat.state == Combat.State.PLAYER_TURN, 100);
-        Until(run, () => combat.state == Combat.State.ENEMY_TURN, 1000);
+        run.Until(() => combat.state == Combat.State.PLAYER_TURN, 100);
+        run.Until(() => combat.state == Combat.State.ENEMY_TURN, 1000);
         Assert.Equal(100, combat.momentum);
     }
 

@@ -1,10 +1,10 @@
 // Jobs 2, 11, 12 and 22: New Game plays Ch1Intro in Town/Street (lines, a choice, the task, tags, the
 // cutscene commands), and after a finished run Left Control fast-forwards it.
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
+using static GameRun;
 
-public class NewGameStoryTests
+public class NewGameStoryTests : System.IDisposable
 {
     GameRun run;
     (int frame, KeyCode key, int held)[] keys;
@@ -22,40 +22,34 @@ public class NewGameStoryTests
         (2140, KeyCode.Space, 1), (2180, KeyCode.Space, 1), (2220, KeyCode.Space, 1), (2260, KeyCode.Space, 1),
     };
 
-    void Start((int, KeyCode, int)[] presses, int runsCompleted = 0)
+    void Start((int, KeyCode, int)[] presses, string prefs = null)
     {
-        run = new GameRun(start: false);
-        if (runsCompleted > 0)
-            PlayerPrefs.SetString("Options", SaveGame.Encrypt(JsonUtility.ToJson(new OptionsData { RunCompleted = runsCompleted })));
+        run = new GameRun(prefs);
         keys = presses;
-        run.Start();
     }
 
+    public void Dispose() => run.Dispose();
+
+    /// <summary>Runs to frame, pressing the keys of the table on their frames.</summary>
     void StepTo(int frame)
     {
         while (Engine.Frame < frame)
         {
             foreach (var k in keys) if (k.frame == Engine.Frame + 1) Engine.Press(k.key, k.held);
-            Engine.Step();
+            run.Frames(1);
         }
-        Assert.DoesNotContain("Exception", run.Log);
     }
-
-    static GameObject Find(string name) => GameObject.Find(name);
-
-    static void Near(float x, float y, GameObject go) =>
-        Assert.InRange(Vector2.Distance(new Vector2(x, y), go.transform.position), 0, 1);
 
     [Fact]
     public void NewGameLoadsFirstStoryPointAndShowsItsFirstLine()
     {
         Start(NewGameKeys);
         StepTo(300);
-        Assert.Equal("Title", SceneManager.GetActiveScene().name);
+        Assert.Equal("Title", Scene);
         StepTo(400);
-        Assert.Equal("Town", SceneManager.GetActiveScene().name);
+        Assert.Equal("Town", Scene);
         Assert.Equal("Street", RoomList.currentRoom.name);
-        Near(0, -20, Game.player.gameObject);
+        Near(Game.player.gameObject, 0, -20, 1);
         Assert.Equal("Ch1Intro", Game.cutscene.currentQuest.name);
         Assert.Contains("LOADING FIXED POINT Town/StreetStart", run.Log);
         Assert.True(Game.UI.m_Message.isVisible);
@@ -98,34 +92,36 @@ public class NewGameStoryTests
         StepTo(520);
         Assert.True(Game.cutscene.isWaiting);
         StepTo(600);
-        Near(-30, -10, Find("Luka"));
+        Near(GameObject.Find("Luka"), -30, -10, 1);
         StepTo(850);
         Assert.Equal("party", Game.player.CurrentDressName);
         StepTo(1090);
         Assert.Equal(172, Game.sceneCamera.transform.position.x, 1);
-        Assert.True(Find("ShopDoorOpen").activeSelf);
-        Assert.True(Find("ShopSignLit").activeSelf);
+        Assert.True(GameObject.Find("ShopDoorOpen").activeSelf);
+        Assert.True(GameObject.Find("ShopSignLit").activeSelf);
         StepTo(1170);
-        Assert.Equal("Luka", Find("Bag").transform.parent.name);
+        Assert.Equal("Luka", GameObject.Find("Bag").transform.parent.name);
         StepTo(1290);
-        Near(200, 0, Find("Luka"));
-        Assert.Null(Find("Bag").transform.parent);
-        Near(90, -50, Find("Crate"));
-        Assert.False(Find("ShopSign").transform.GetChild(0).gameObject.activeSelf);
+        Near(GameObject.Find("Luka"), 200, 0, 1);
+        Assert.Null(GameObject.Find("Bag").transform.parent);
+        Near(GameObject.Find("Crate"), 90, -50, 1);
+        Assert.False(GameObject.Find("ShopSign").transform.GetChild(0).gameObject.activeSelf);
         Assert.True(string.IsNullOrEmpty(Game.SaveData.cutsceneMusic));
         StepTo(1420);
-        Near(120, -20, Game.player.gameObject);
+        Near(Game.player.gameObject, 120, -20, 1);
         Assert.Contains("SET MUSIC intensity = 1", run.Log);
     }
 
     [Fact]
     public void LeftControlFastForwardsAfterAFinishedRun()
     {
-        Start(new[] { (200, KeyCode.Return, 1), (400, KeyCode.LeftControl, 600), (560, KeyCode.Space, 1), (900, KeyCode.A, 1) }, 1);
+        Start(new[] { (200, KeyCode.Return, 1), (400, KeyCode.LeftControl, 600), (560, KeyCode.Space, 1), (900, KeyCode.A, 1) }, Prefs(runsCompleted: 1));
         StepTo(1000);
         Assert.Contains("Ch1Intro Dialogue Born ready.", run.Log);
         Assert.Contains("SideQuest Dialogue Tris: *Who was that?*", run.Log);
-        Game.UI.Options.Show(null);
+        run.Press(KeyCode.Escape);
+        run.Press(KeyCode.DownArrow);
+        run.Press(KeyCode.Return);
         Assert.True(Game.UI.Options.ScrubNote.gameObject.activeSelf);
         Assert.Equal("LEFT CONTROL to skip dialogue", Game.UI.Options.ScrubNote.text);
     }

@@ -2,84 +2,59 @@
 // QuestCollider's message wait, TestQuest's once / inverse / not-actions, ChapterFilter's rules,
 // the walkers' despawn side.
 using System.Linq;
-using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
+using static GameRun;
 
 public class StreetTests
 {
-    /// <summary>From the title, opens Street at StreetEast as its story point after the intro does, and closes its lines.</summary>
+    /// <summary>Opens Street at StreetEast as its story point after the intro does, and closes its lines.</summary>
     static GameRun AtStreet()
     {
-        var run = new GameRun();
-        Loading.LoadFromPoint(new Settings.StoryPoint { sceneRoom = "Town/StreetEast", questKnot = "Ch1Intro/enter_Town_Street" });
-        run.Frames(40);
-        Close(run);
+        var run = StartAt("Town/StreetEast", "Ch1Intro/enter_Town_Street");
+        run.Talk();
         return run;
     }
-
-    /// <summary>Presses Space (and A where the story waits for it) until no dialogue runs.</summary>
-    static void Close(GameRun run)
-    {
-        for (int i = 0; i < 30 && (Game.cutscene.currentDialogue != null || Game.UI.m_Message.isVisible); i++)
-        {
-            run.Press(Game.cutscene.pendingPressA ? KeyCode.A : KeyCode.Space, 25);
-        }
-    }
-
-    /// <summary>Holds key for frames (1.5 units a frame), then closes what it fired.</summary>
-    static void Walk(GameRun run, KeyCode key, int frames)
-    {
-        run.Press(key, frames + 2, frames);
-        Close(run);
-    }
-
-    static int Count(GameRun run, string text) => Regex.Matches(run.Log, Regex.Escape(text)).Count;
 
     static GameObject Find(string path) => GameObject.Find("Rooms/Street").transform.Find(path).gameObject;
 
     static void Place(float x, float y) => Game.player.transform.position = new Vector3(x, y, 0);
 
+    // The walks below hold an arrow (1.5 units a frame), then close the lines it fired.
     [Fact]
     public void TriggersFireAsSetWhileThePlayerWalksTheStreet()
     {
         using (var run = AtStreet())
         {
-            Walk(run, KeyCode.DownArrow, 14);
-            Walk(run, KeyCode.LeftArrow, 80);   // lamppost: enter-only, not once
-            Walk(run, KeyCode.LeftArrow, 45);   // puddle: standing in, once; starts WetShoes
-            Walk(run, KeyCode.LeftArrow, 40);   // 50 steps
-            Walk(run, KeyCode.UpArrow, 30);     // bench: TestQuest enter-only, once, its action
+            run.Hold(KeyCode.DownArrow, 14).Talk();
+            run.Hold(KeyCode.LeftArrow, 80).Talk();   // lamppost: enter-only, not once
+            run.Hold(KeyCode.LeftArrow, 45).Talk();   // puddle: standing in, once; starts WetShoes
+            run.Hold(KeyCode.LeftArrow, 40).Talk();   // 50 steps
+            run.Hold(KeyCode.UpArrow, 30).Talk();     // bench: TestQuest enter-only, once, its action
             Assert.False(Find("BenchPigeons/Pigeon0").activeSelf);
             Assert.True(Find("PigeonsFlying").activeSelf);
-            Walk(run, KeyCode.DownArrow, 24);
-            Walk(run, KeyCode.LeftArrow, 34);   // corner: the flyer man's not-action starts street_flyer
-            Assert.True(Find("Flyer").activeSelf);
-            Walk(run, KeyCode.DownArrow, 10);
-            Walk(run, KeyCode.RightArrow, 10);  // bus stop: QuestAutoStart
-            Walk(run, KeyCode.RightArrow, 75);
-            Walk(run, KeyCode.UpArrow, 40);     // the cafe's edge, up
-            Walk(run, KeyCode.DownArrow, 20);   // and down
-            Walk(run, KeyCode.DownArrow, 24);
-            Walk(run, KeyCode.RightArrow, 40);  // lamppost again
-            Walk(run, KeyCode.LeftArrow, 60);   // lamppost, puddle again
-            Walk(run, KeyCode.LeftArrow, 30);
-            Walk(run, KeyCode.UpArrow, 40);     // bench again
+            run.Hold(KeyCode.DownArrow, 34).Talk();
+            run.Hold(KeyCode.LeftArrow, 24).Talk();   // bus stop: QuestAutoStart; its line stops the walk
+            run.Hold(KeyCode.RightArrow, 56).Talk();
+            run.Hold(KeyCode.UpArrow, 40).Talk();     // the cafe's edge, up
+            run.Hold(KeyCode.DownArrow, 20).Talk();   // and down
+            run.Hold(KeyCode.DownArrow, 24).Talk();
+            run.Hold(KeyCode.RightArrow, 40).Talk();  // lamppost again
+            run.Hold(KeyCode.LeftArrow, 60).Talk();   // lamppost, puddle again
+            run.Hold(KeyCode.LeftArrow, 30).Talk();
+            run.Hold(KeyCode.UpArrow, 40).Talk();     // bench again
             run.Until("trigger STEP street_timer", 2400);
-            Close(run);
+            run.Talk();
 
-            Assert.Equal(3, Count(run, "trigger STEP street_lamppost"));
-            Assert.Equal(1, Count(run, "trigger STEP street_steps"));
-            Assert.Equal(1, Count(run, "trigger STEP street_puddle"));
-            Assert.Equal(1, Count(run, "Bench TRIGGERED"));
-            Assert.Equal(1, Count(run, "StreetTalk Dialogue Tris: *No time to sit."));
-            Assert.Equal(1, Count(run, "FlyerMan TRIGGERED"));
-            Assert.Equal(1, Count(run, "StreetTalk Dialogue Man: Concert tonight!"));
-            Assert.Equal(1, Count(run, "BusStopStart trigger Ch1Intro street_busstop"));
-            Assert.Equal(2, Count(run, "trigger STEP street_cafe"));
-            Assert.Equal(2, Count(run, "FMOD start event:/street/cafe_bell"));
+            Assert.Equal(3, run.Count("trigger STEP street_lamppost"));
+            Assert.Equal(1, run.Count("trigger STEP street_steps"));
+            Assert.Equal(1, run.Count("trigger STEP street_puddle"));
+            Assert.Equal(1, run.Count("Bench TRIGGERED"));
+            Assert.Equal(1, run.Count("StreetTalk Dialogue Tris: *No time to sit."));
+            Assert.Equal(1, run.Count("BusStopStart trigger Ch1Intro street_busstop"));
+            Assert.Equal(2, run.Count("trigger STEP street_cafe"));
+            Assert.Equal(2, run.Count("FMOD start event:/street/cafe_bell"));
             Assert.Contains("Ch1Intro Dialogue Luka: Tris! The shop won't wait forever!", run.Log);
-            Assert.DoesNotContain("Exception", run.Log);
         }
     }
 
@@ -110,7 +85,7 @@ public class StreetTests
             Assert.Contains(Find("Scooter").GetComponent<SpriteRenderer>().sprite.name, new[] { "scooter_red", "scooter_mint", "scooter_black" });
 
             Place(150, -20);
-            Walk(run, KeyCode.UpArrow, 12);   // in front of the TV shop: its wall of ten scrolling rows
+            run.Hold(KeyCode.UpArrow, 12).Talk();   // in front of the TV shop: its wall of ten scrolling rows
             var rows = Find("TVShop/TVWall").transform.GetComponentsInChildren<TransitionRow>();
             Assert.Equal(10, rows.Length);
             Assert.Equal(12, rows[0].GetComponentsInChildren<SpriteRenderer>().Length);
@@ -123,14 +98,15 @@ public class StreetTests
         using (var run = AtStreet())
         {
             Place(-110, -41);
-            Walk(run, KeyCode.LeftArrow, 14);
+            run.Hold(KeyCode.LeftArrow, 14).Talk();
             Assert.True(Find("Corner/Drummer").activeSelf);
-            Assert.Equal(1, Count(run, "FMOD start event:/street/drum"));
-            Walk(run, KeyCode.RightArrow, 20);
+            Assert.Equal(1, run.Count("FMOD start event:/street/drum"));
+            run.Hold(KeyCode.RightArrow, 20).Talk();
             Assert.False(Find("Corner/Drummer").activeSelf);
-            Walk(run, KeyCode.LeftArrow, 24);
-            Assert.Equal(2, Count(run, "FMOD start event:/street/drum"));   // PlayOnEnabled each time
-            Assert.Equal(1, Count(run, "StreetTalk Dialogue Man: Concert tonight!"));   // the not-action once
+            run.Hold(KeyCode.LeftArrow, 24).Talk();
+            Assert.Equal(2, run.Count("FMOD start event:/street/drum"));   // PlayOnEnabled each time
+            Assert.Equal(1, run.Count("StreetTalk Dialogue Man: Concert tonight!"));   // the not-action once
+            Assert.Equal(1, run.Count("FlyerMan TRIGGERED"));
             Assert.True(Find("Flyer").activeSelf);
         }
     }
@@ -147,7 +123,7 @@ public class StreetTests
             Place(-40, -40);      // into the puddle
             run.Frames(30);
             Assert.DoesNotContain("street_puddle", run.Log);
-            Close(run);
+            run.Talk();
             Assert.Contains("trigger STEP street_puddle", run.Log);
             Assert.DoesNotContain("street_lamppost", run.Log);
         }
@@ -171,7 +147,7 @@ public class StreetTests
             Assert.True(Shown("Graffiti"));        // its "13:street_busstop" rule is skipped in chapter 1
 
             Game.trigger("use_phone");
-            Close(run);
+            run.Talk();
             Assert.False(Shown("LukaBike"));
 
             Game.cutscene.startQuest("Ch13Ending", null, false);
@@ -179,7 +155,7 @@ public class StreetTests
             Assert.True(Shown("ElectionPoster"));
             Assert.False(Shown("Graffiti"));       // chapter 13: the rule applies
             Game.cutscene.startQuest("Ch1Intro", "street_busstop");
-            Close(run);
+            run.Talk();
             Game.cutscene.startQuest("Ch13Ending", null, false);
             Assert.True(Shown("Graffiti"));
         }
@@ -194,14 +170,14 @@ public class StreetTests
             var inward = walkers[0];
             inward.Spawn(1, false);   // walking east from the west edge, as a west respawn does
             inward.transform.position = new Vector3(-158, -40, 0);
-            int despawns = Count(run, "DESPAWN Walkers");
+            int despawns = run.Count("DESPAWN Walkers");
             var outward = walkers[1];
             outward.Spawn(-1, false);
             outward.transform.position = new Vector3(-120, -40, 0);
             run.Frames(150);
             Assert.True(inward != null);
             Assert.True(outward == null);
-            Assert.Equal(despawns + 1, Count(run, "DESPAWN Walkers"));
+            Assert.Equal(despawns + 1, run.Count("DESPAWN Walkers"));
             Assert.Equal(2, Find("Walkers").transform.GetComponentsInChildren<NPC>().Length);
         }
     }

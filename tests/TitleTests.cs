@@ -1,34 +1,13 @@
 // Jobs 1, 3, 5 (menu), 6, 7 and 20: the title screen, its menu, boxes, options and music.
-using System.IO;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
+using static GameRun;
 
 public class TitleTests
 {
-    const int MenuShown = 170;
-
-    static GameObject Selected => EventSystem.current.currentSelectedGameObject;
-
     static GameObject Menu(string name) => GameObject.Find("TitleScreen/MenuContents/" + name);
 
     static TitleScreen Title => GameObject.Find("TitleScreen").GetComponent<TitleScreen>();
-
-    /// <summary>A prefs file, as an earlier run of the game left it: finished runs and maybe a save.</summary>
-    public static string Prefs(bool save, int runsCompleted = 0)
-    {
-        string path = Path.Combine(Path.GetTempPath(), "prefs-" + Path.GetRandomFileName() + ".json");
-        using (new GameRun(path))
-        {
-            Game.Options.RunCompleted = runsCompleted;
-            Game.Options.Save();
-            if (save)
-            {
-                Game.Instance.m_Save.Save("Town", "StreetStart");
-            }
-        }
-        return path;
-    }
 
     [Fact]
     public void TitleFadesInPlaysMusicAndFocusFollowsSelection()
