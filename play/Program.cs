@@ -65,10 +65,7 @@ public static class Program
     /// <summary>Runs the game from the first scene for at most frames frames or until it quits.</summary>
     public static void Run(int frames, List<(int frame, string key, int held)> keys, string prefs)
     {
-        Engine.Log = Console.Out;
-        Scenes.Register();
-        Engine.PrefsPath = prefs;
-        SceneManager.LoadScene(0);
+        Start(Console.Out, prefs);
         while (!Engine.QuitRequested && Engine.Frame < frames)
         {
             int next = Engine.Frame + 1;
@@ -80,6 +77,15 @@ public static class Program
         }
         Engine.SavePrefs();
         Console.Out.Flush();
+    }
+
+    /// <summary>Registers the scenes, reads prefs and asks for the first scene (it loads at the end of the next frame).</summary>
+    public static void Start(TextWriter log, string prefs)
+    {
+        Engine.Log = log;
+        Scenes.Register();
+        Engine.PrefsPath = prefs;
+        SceneManager.LoadScene(0);
     }
 
     public static void PrintScreen()

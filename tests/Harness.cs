@@ -35,10 +35,7 @@ public sealed class GameRun : IDisposable
                 .Where(f => !f.IsLiteral && !f.IsInitOnly).Select(f => (f, f.GetValue(null))).ToList();
         }
         s_Statics.ForEach(s => s.field.SetValue(null, s.value));
-        Engine.Log = m_Log;
-        Scenes.Register();
-        Engine.PrefsPath = prefs;
-        SceneManager.LoadScene(0);
+        Program.Start(m_Log, prefs);
         Frames(1);
     }
 
