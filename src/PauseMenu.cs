@@ -86,7 +86,7 @@ public class PauseMenu : MonoBehaviour
 
 	#region User handlers
 
-	public void OnPauseContinueClicked(){ SetVisible(false); }
+	public void OnPauseContinueClicked(){ SetVisible(false); Game.Input.ClearInputState(); }
 
 	GameObject lastSelection;
 

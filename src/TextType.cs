@@ -69,9 +69,6 @@ public class TextType : MonoBehaviour
 		}
 		message = message.Replace("/n", "\n");
 		m_CharactersShown = 0;
-		// The count excludes "()" and expands "[name]" but keeps "*" markup, while TMP does not
-		// count color tags as visible characters, so a coloured span leaves this total higher than
-		// the visible length.
 		m_CharactersTotal = GetMessageTextLength(message);
 		string text = GetRichText(message);
 		m_Pauses = new List<int>();
@@ -108,6 +105,9 @@ public class TextType : MonoBehaviour
 		message = System.Text.RegularExpressions.Regex.Replace(message, "\\(\\)", string.Empty);
 		System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex("\\[([^\\]]+)\\]");
 		message = regex.Replace(message, RegexReplaceInput);
+		message = System.Text.RegularExpressions.Regex.Replace(message, "\\*(([a-z]+):)?([^\\*]+)\\*", "$3");
+		message = System.Text.RegularExpressions.Regex.Replace(message, "<sprite[^>]+>?", "=");
+		message = System.Text.RegularExpressions.Regex.Replace(message, "<[^>]+>?", string.Empty);
 		return message.Length;
 	}
 

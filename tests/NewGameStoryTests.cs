@@ -71,6 +71,9 @@ public class NewGameStoryTests : System.IDisposable
         Assert.Equal("Meet Luka at the shop.", Game.SaveData.task);
         Assert.True(Game.UI.m_Hints.transform.Find("move").gameObject.activeSelf);
         Assert.Equal("Tris_Party_base", Game.UI.m_Message.FullPortrait.sprite.name);
+        StepTo(1579);
+        Assert.StartsWith("Press <color=#00ffffff>TAB</color> for the task", Game.UI.m_Message.m_Label.text);
+        Assert.True(Game.UI.m_Message.textType.shownFullText());
         StepTo(1990);
         Assert.Contains("SideQuest Dialogue Stranger:", run.Log);
         Assert.True(Game.UI.m_TaskUI.visible);

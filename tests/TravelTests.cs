@@ -215,6 +215,7 @@ public class TravelTests
             run.Press(KeyCode.Return);
             Assert.False(Game.UI.pause.IsVisible);
             Assert.Equal(1, Time.timeScale);
+            Assert.DoesNotContain("interactible", run.Log);
 
             run.Press(KeyCode.Escape);
             run.Press(KeyCode.DownArrow);
