@@ -113,9 +113,7 @@ public class CameraController : MonoBehaviour
             {
                 m_shakeTimer = Mathf.MoveTowards(m_shakeTimer, 0, Time.deltaTime);
                 float amount = 5f;
-                // Integer Range(-1, 1) gives only -1 or 0, so the offset is -5 or 0 per axis,
-                // reduced as the timer runs out.
-                m_ShakeOffset = new Vector2(UnityEngine.Random.Range(-1, 1), UnityEngine.Random.Range(-1, 1)) * amount;
+                m_ShakeOffset = new Vector2(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f)) * amount;
                 m_ShakeOffset *= (m_shakeTimer / m_shakeTimerMax);
             }
 

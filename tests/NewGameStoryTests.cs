@@ -102,7 +102,14 @@ public class NewGameStoryTests : System.IDisposable
         Assert.Equal(172, Game.sceneCamera.transform.position.x, 1);
         Assert.True(GameObject.Find("ShopDoorOpen").activeSelf);
         Assert.True(GameObject.Find("ShopSignLit").activeSelf);
-        StepTo(1170);
+        var shake = Game.Instance.m_CameraController.m_ShakeUIRectTransform;
+        float left = 0, right = 0;
+        while (Engine.Frame < 1170)
+        {
+            StepTo(Engine.Frame + 1);
+            (left, right) = (Mathf.Min(left, shake.anchoredPosition.x), Mathf.Max(right, shake.anchoredPosition.x));
+        }
+        Assert.True(left < 0 && right > 0);
         Assert.Equal("Luka", GameObject.Find("Bag").transform.parent.name);
         StepTo(1290);
         Near(GameObject.Find("Luka"), 200, 0, 1);
