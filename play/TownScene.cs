@@ -34,7 +34,7 @@ public static partial class Scenes
     /// Town/Street: portals StreetStart (new game) and StreetEast; what Ch1Intro names: Luka (walks,
     /// waves), the points LukaSpot, LukaShopSpot, CratePoint, CamIntro, ShopDoorPoint, ShopSign (shown,
     /// hidden), ShopDoor (plays "open", its Animator's state: TownStreetTravel), Crate (moved), Bag
-    /// (parented to Luka and back).
+    /// (parented to Luka and back), particlesKillable (A pops its particles while Luka walks).
     /// </summary>
     static Room TownStreet(GameObject rooms)
     {
@@ -62,6 +62,7 @@ public static partial class Scenes
         Make.Sprite("Crate", go, "crate", 60, -40).gameObject.AddComponent<UpdateDepth>();
         Make.Obj("CratePoint", go, 90, -50);
         Make.Sprite("Bag", go, "bag", -25, -12);
+        Make.Obj("particlesKillable", go).AddComponent<ParticleSystem>();
         TownStreetTravel(room);
         TownStreetLife(go);
         return room;

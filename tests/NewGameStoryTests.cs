@@ -92,8 +92,11 @@ public class NewGameStoryTests : System.IDisposable
         Assert.True(Game.cutscene.isWaiting);
         Assert.False(Game.UI.m_Message.isVisible);
         Assert.Equal("music/intro", Game.SaveData.cutsceneMusic);
+        StepTo(500);
+        Engine.Press(KeyCode.A);
         StepTo(520);
         Assert.True(Game.cutscene.isWaiting);
+        Assert.Contains("FMOD start event:/oldApt/doit_pop", run.Log);
         StepTo(600);
         Near(GameObject.Find("Luka"), -30, -10, 1);
         StepTo(850);
