@@ -88,12 +88,12 @@ public static partial class Scenes
         wait.m_QuestName = "Ch1Intro";
         wait.m_KnotName = "street_busstop";
 
-        // The TV shop window: its tile wall (TransitionWall) runs while the player stands in front.
+        // The TV shop window: while the player stands in front, its tile wall (TransitionWall, at the
+        // scale its scripts are written for: about 460 x 520 units with the scroll) fills the view.
         var window = StreetTest(Make.Sprite("TVShop", go, "tv_shop", 150, 12).gameObject);
         window.m_TestCollider = true;
         Make.Trigger(window.gameObject, 0, -17, 24, 10);
-        var wall = Make.Obj("TVWall", window.gameObject, -10, 0, false);
-        wall.transform.localScale = new Vector3(0.1f, 0.1f, 1);
+        var wall = Make.Obj("TVWall", window.gameObject, -215, -115, false);
         var row = Make.Obj("Row", wall, 0, 0, false).AddComponent<TransitionRow>();
         row.TilePrefab = Make.Sprite("Tile", row.gameObject, "tv_tile_0", 0, 0, false).gameObject;
         row.TilesSprites = Make.Sprites("tv_tile_0", "tv_tile_1");

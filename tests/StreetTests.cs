@@ -89,6 +89,12 @@ public class StreetTests
             var rows = Find("TVShop/TVWall").transform.GetComponentsInChildren<TransitionRow>();
             Assert.Equal(10, rows.Length);
             Assert.Equal(12, rows[0].GetComponentsInChildren<SpriteRenderer>().Length);
+            var start = rows.Select(r => r.transform.localPosition).ToArray();
+            for (int i = 0; i < 30; i++, run.Frames(1))   // in the wall's own units, rows scroll two tiles (8 x 33) and wrap
+            {
+                Assert.All(rows, (r, n) => Assert.InRange(Vector3.Distance(r.transform.localPosition, start[n]), 0, 75));
+            }
+            Assert.NotEqual(start[0], rows[0].transform.localPosition);
         }
     }
 
