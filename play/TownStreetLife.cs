@@ -184,6 +184,7 @@ public static partial class Scenes
     {
         string prefix = name.ToLower();
         var npc = Make.Sprite(name, prefabs, prefix + "_walk_0").gameObject.AddComponent<NPC>();
+        npc.walkSound = "event:/street/footstep";
         npc.m_Animation = npc.gameObject.AddComponent<AnimatedSprite>();
         npc.m_Animation.m_Animations = new[] { Make.Frames(prefix, "idle"), Make.Frames(prefix, "walk", 3) };
         npc.m_Frames = npc.m_Animation.m_Animations[1].m_Frames;
@@ -204,13 +205,16 @@ public static partial class Scenes
     static Car StreetCar(string name, GameObject parent, float x, float y, bool topLane)
     {
         var sprite = Make.Sprite(name, parent, "car_red", x, y);
+        // The engine starts with its object, before the Car's Start sets its pitch.
+        var engine = Make.Obj("Engine", sprite.gameObject).AddComponent<StudioEventEmitter>();
+        engine.Event = "event:/street/car_engine";
+        engine.PlayEvent = EmitterGameEvent.ObjectStart;
         var car = sprite.gameObject.AddComponent<Car>();
         car.m_Sprite = sprite;
         car.m_TopLane = topLane;
         sprite.gameObject.AddComponent<UpdateDepth>();
         Make.Trigger(sprite.gameObject, 0, 0, 40, 6);
         sprite.gameObject.AddComponent<Rigidbody2D>();
-        Make.Obj("Engine", sprite.gameObject).AddComponent<StudioEventEmitter>().Event = "event:/street/car_engine";
         return car;
     }
 }

@@ -72,6 +72,10 @@ public class StreetTests
                 recycled |= x < -250 && van.transform.position.x > 300;
             }
             Assert.True(recycled);
+            Assert.Equal(2, run.Count("FMOD start event:/street/car_engine"));
+            van.GetComponentInChildren<FMODUnity.StudioEventEmitter>().EventInstance.getPitch(out float pitch, out _);
+            Assert.InRange(pitch, 1.3f, 1.7f);
+            Assert.Contains("FMOD start event:/street/footstep", run.Log);
             Assert.Contains(van.GetComponent<SpriteRenderer>().sprite, Game.Instance.m_CarSkins);
             Assert.Contains("DESPAWN Walkers", run.Log);
             Assert.Equal(2, Find("Walkers").transform.GetComponentsInChildren<NPC>().Length);

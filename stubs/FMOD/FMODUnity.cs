@@ -54,10 +54,15 @@ namespace FMODUnity
         public static ATTRIBUTES_3D To3DAttributes(Vector3 position) => new ATTRIBUTES_3D();
     }
 
-    // Plays its Event when Play() is called, reusing one instance.
+    // The game event on which an emitter plays its Event by itself.
+    public enum EmitterGameEvent { None, ObjectStart }
+
+    // Plays its Event when Play() is called, or when its object starts if PlayEvent says so, reusing
+    // one instance.
     public class StudioEventEmitter : MonoBehaviour
     {
         [EventRef] public string Event;
+        public EmitterGameEvent PlayEvent;
         EventInstance instance;
         public EventInstance EventInstance => instance;
 
@@ -66,6 +71,11 @@ namespace FMODUnity
             if (string.IsNullOrEmpty(Event)) return;
             if (!instance.isValid) instance = RuntimeManager.CreateInstance(Event);
             instance.start();
+        }
+
+        void Start()
+        {
+            if (PlayEvent == EmitterGameEvent.ObjectStart) Play();
         }
     }
 }
