@@ -22,7 +22,7 @@ public static class GameBuilder
 
     /// <summary>The player's skins (Player finds them by name) and each one's animations.</summary>
     public static readonly string[] Skins = { "normal", "party", "drunk", "drunkFrown", "office", "officedrunk", "subris" };
-    static readonly string[] SkinAnims = { "idle", "walk", "run", "back", "wait", "bounce" };
+    static readonly string[] SkinAnims = { "idle", "walk", "run", "back", "wait", "bounce", "hop" };
 
     public static Settings CreateSettings()
     {
@@ -96,7 +96,7 @@ public static class GameBuilder
         {
             // Inactive: setDress turns the worn one on (and wakes it).
             var renderer = Make.Sprite(skin, go, skin + "_idle", active: false);
-            var names = skin == "normal" ? SkinAnims : skin == "subris" ? new[] { "idle", "run", "back" } : new[] { "idle", "walk", "run", "back" };
+            var names = skin == "normal" ? SkinAnims : skin == "subris" ? new[] { "idle", "run", "back", "hop" } : new[] { "idle", "walk", "run", "back", "hop" };
             Make.AnimSprite(renderer.gameObject, skin, names);
             renderer.gameObject.AddComponent<UpdateDepth>();
             player.Skins.Add(renderer.gameObject);

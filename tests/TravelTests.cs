@@ -105,6 +105,7 @@ public class TravelTests
 
             run.Hold(KeyCode.RightArrow, 40);
             Assert.False(Game.player.ControlsEnabled);
+            Assert.EndsWith("_hop", Game.player.m_Depth.GetComponent<SpriteRenderer>().sprite.name);
             run.Frames(60);
             Near(Game.player.gameObject, -145, -20);
             run.Talk();
