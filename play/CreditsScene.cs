@@ -6,7 +6,17 @@ using UnityEngine;
 
 public static partial class Scenes
 {
-    public static void Credits()
+    public static void Credits() => CreditsRoll();
+
+    /// <summary>Scene "ShortCredits", after the Yard's win: the same roll, counting no run, with mastery.</summary>
+    public static void ShortCredits()
+    {
+        var credits = CreditsRoll();
+        credits.FullRunCompleted = false;
+        credits.GotMastery = true;
+    }
+
+    static Credits CreditsRoll()
     {
         GameBuilder.Build();
         var rooms = Make.Obj("Rooms");
@@ -22,5 +32,6 @@ public static partial class Scenes
         clip.AddEvent(clip.length, "OnEvent", "end");
         roll.gameObject.AddComponent<Animation>().AddClip(clip);
         credits.CreditRollAnimation = roll.gameObject.AddComponent<AnimationEventListener>();
+        return credits;
     }
 }

@@ -11,5 +11,6 @@ public static partial class Scenes
         Engine.RegisterScene("Town", Town);
         Engine.RegisterScene("Limbic", Limbic);
         Engine.RegisterScene("Credits", Credits);
+        Engine.RegisterScene("ShortCredits", ShortCredits);
     }
 }

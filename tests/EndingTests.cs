@@ -6,7 +6,7 @@ using static GameRun;
 
 public class EndingTests
 {
-    static int RunsSaved => JsonUtility.FromJson<OptionsData>(SaveGame.Decrypt(PlayerPrefs.GetString("Options"), false)).RunCompleted;
+    static OptionsData Saved => JsonUtility.FromJson<OptionsData>(SaveGame.Decrypt(PlayerPrefs.GetString("Options"), false));
 
     [Fact]
     public void CreditsCountAFullRunAndTheFirstUnlocksNewGamePlus()
@@ -17,7 +17,7 @@ public class EndingTests
             Assert.Contains("? TRIGGER enter_Limbic_CouncilLounge", run.Log);
             Assert.Contains("NEW GAME+ just unlocked!", run.Log);
             Assert.Equal("Credits", Scene);
-            Assert.Equal(1, RunsSaved);
+            Assert.Equal(1, Saved.RunCompleted);
 
             run.Press(KeyCode.Space, 240);
             Assert.DoesNotContain("newGamePlusUnlocked", run.Log);
@@ -42,6 +42,7 @@ public class EndingTests
         using (var run = StartAt("Limbic/CouncilLounge", "Ch13Ending/enter_Limbic_CouncilLounge", Prefs(runsCompleted: 1)))
         {
             run.Talk("RUN COMPLETED 2");
+            Assert.Contains("ACHIEVEMENT FINISH_THE_GAME", run.Log);
             run.Frames(1300);
             Assert.DoesNotContain("TRIGGER newGamePlusUnlocked", run.Log);
             Assert.Equal("Title", Scene);
@@ -52,7 +53,17 @@ public class EndingTests
             run.Frames(310);
             Engine.Press(KeyCode.Space);   // past the delay, Space ends the credits
             run.Talk("Credits Dialogue You finished NEW GAME+");
-            Assert.Equal(2, RunsSaved);
+            Assert.Equal(2, Saved.RunCompleted);
+        }
+        using (var run = StartAt("Town/StreetStart", "Ch1Intro/yard_win", Prefs()))   // the Yard won: the short credits
+        {
+            run.Talk("ACHIEVEMENT DEFEAT_THE_MASTA");
+            Assert.Equal("ShortCredits", Scene);
+            Assert.True(Saved.Mastery);
+            run.Frames(1300);
+            Assert.DoesNotContain("RUN COMPLETED", run.Log);
+            Assert.Equal(0, Saved.RunCompleted);
+            Assert.Equal("Title", Scene);
         }
     }
 

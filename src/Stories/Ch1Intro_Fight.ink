@@ -25,6 +25,6 @@ Tris: Phew. The Ring is mine.
 -> DONE
 
 === yard_win ===
-Tris: That one's done. Back to the street.
-~ goto("Town", "StreetEast")
+Tris: That one's done. Roll the credits!
+~ goto("ShortCredits", "CreditsStart")
 -> DONE
