@@ -19,7 +19,6 @@ public class Stats : MonoBehaviour
     }
 
     readonly Dictionary<Stat, int> m_Stats = new Dictionary<Stat, int>();
-    readonly HashSet<Achievement> m_Achievements = new HashSet<Achievement>();
 
     public void AddStat(Stat stat, int amount)
     {
@@ -31,10 +30,7 @@ public class Stats : MonoBehaviour
 
     public void AddAchievement(Achievement achievement)
     {
-        if (m_Achievements.Add(achievement))
-        {
-            Debug.Log("ACHIEVEMENT " + achievement);
-        }
+        Debug.Log("ACHIEVEMENT " + achievement);
     }
 
     /// <summary>
@@ -42,14 +38,6 @@ public class Stats : MonoBehaviour
     /// </summary>
     public void AddAchievement(string name)
     {
-        Achievement achievement;
-        if (Enum.TryParse(name, out achievement))
-        {
-            AddAchievement(achievement);
-        }
-        else
-        {
-            Debug.LogWarning("UNKNOWN ACHIEVEMENT " + name);
-        }
+        AddAchievement((Achievement)Enum.Parse(typeof(Achievement), name));
     }
 }

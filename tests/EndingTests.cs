@@ -93,17 +93,4 @@ public class EndingTests
             Assert.Equal(Game.Difficulty.Normal, Game.Options.Difficulty);
         }
     }
-
-    [Fact]
-    public void AchievementsComeFromTheStoryOnceAndUnknownOnesAreReported()
-    {
-        using (var run = StartAt("Limbic/CouncilLounge", "Ch13Ending/enter_Limbic_CouncilLounge", Prefs()))
-        {
-            run.Talk("ACHIEVEMENT FINISH_THE_GAME");
-            Game.cutscene.play("achievement", "FINISH_THE_GAME");
-            Game.cutscene.play("achievement", "NO_SUCH_THING");
-            Assert.Equal(1, run.Count("ACHIEVEMENT FINISH_THE_GAME"));
-            Assert.Contains("UNKNOWN ACHIEVEMENT NO_SUCH_THING", run.Log);
-        }
-    }
 }

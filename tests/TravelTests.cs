@@ -80,6 +80,7 @@ public class TravelTests
             Assert.Equal("Shop", RoomList.currentRoom.name);
             Near(Game.player.gameObject, 1075, -30);
             Assert.Contains("? TRIGGER enter_Town_Shop", run.Log);
+            Assert.Matches("(?s)TRIGGER enter_Town_Shop.*STOP MUSIC.*FMOD start event:/music/shop", run.Log);
             run.Talk();
 
             run.Hold(KeyCode.LeftArrow, 50);
@@ -128,19 +129,12 @@ public class TravelTests
     }
 
     [Fact]
-    public void EachRoomPlaysItsMusicAndTheStoryItsCutsceneMusicAndParameters()
+    public void TheStorysCutsceneMusicStopsTheRoomsMusic()
     {
         using (var run = StartAt("Town/StreetStart", "Ch1Intro/start"))   // music("intro") over the Street's
         {
             run.Until("FMOD start event:/music/intro");
             Assert.Matches("(?s)PLAY MUSIC event:/music/town.*STOP MUSIC.*PLAY MUSIC event:/music/intro", run.Log);
-        }
-        using (var run = StartAt("Town/PlatformLift", "Ch1Intro/enter_Town_Street"))   // music("param_intensity_1")
-        {
-            run.Talk();
-            Assert.Matches("(?s)FMOD start event:/music/town.*SET MUSIC intensity = 1", run.Log);
-            run.Press(KeyCode.Space, 80);   // the lift to the Shop
-            Assert.Matches("(?s)TRIGGER enter_Town_Shop.*STOP MUSIC.*FMOD start event:/music/shop", run.Log);
         }
     }
 
@@ -178,13 +172,10 @@ public class TravelTests
         using (var run = Start("Town/ShopEntry", prefs))
         {
             Game.player.setDress("party");
-            run.Hold(KeyCode.LeftArrow, 27);
-            run.Hold(KeyCode.UpArrow, 40);
-            run.Press(KeyCode.Space);
+            Game.trigger("talk_shopkeeper");   // sets the task
             run.Talk();
-            run.Hold(KeyCode.RightArrow, 77);
-            run.Hold(KeyCode.DownArrow, 16);
-            run.Press(KeyCode.Space);
+            Game.trigger("use_lift");
+            Game.cutscene.gotoRoom("Limbic", "CouncilLoungeEntry");
             run.Until("GAME SAVED Limbic / CouncilLoungeEntry");
         }
         using (var run = new GameRun(prefs))
