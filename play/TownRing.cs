@@ -34,6 +34,10 @@ public static partial class Scenes
         yard.enemy.patternConfig = FightContent.Thug();
         yard.enemy.regenSpeed = CombatEnemy.RegenSpeed.Medium;
         yard.WinTrigger = "yard_win";
+        // Entering it makes Ch1Intro, whose knots answer the fight, the current quest (no dialogue).
+        var yardStory = Make.Obj("YardStory", yardRoom.gameObject).AddComponent<QuestAutoStart>();
+        yardStory.m_QuestName = "Ch1Intro";
+        yardStory.m_TriggerDialogue = false;
         var prefabs = yard.transform.Find("Prefabs").gameObject;
         var orbs = new[] { Orb("OrbConfuse", prefabs, "SetTileConfuse"), Orb("OrbDepress", prefabs, "SetTileDepress") };
         foreach (int lane in new[] { 0, 2 })

@@ -55,8 +55,10 @@ public class EndingTests
             run.Talk("Credits Dialogue You finished NEW GAME+");
             Assert.Equal(2, Saved.RunCompleted);
         }
-        using (var run = StartAt("Town/StreetStart", "Ch1Intro/yard_win", Prefs()))   // the Yard won: the short credits
+        using (var run = StartAt("Town/YardStart", "Ch1Shop", Prefs()))   // the Yard won, from the Shop: the short credits
         {
+            run.Until(() => Game.cutscene.currentQuest.name == "Ch1Intro", 10);   // whose knots answer the fight
+            Game.trigger(Combat.Instance.WinTrigger);
             run.Talk("ACHIEVEMENT DEFEAT_THE_MASTA");
             Assert.Equal("ShortCredits", Scene);
             Assert.True(Saved.Mastery);
