@@ -17,7 +17,7 @@ public class NewGameStoryTests : System.IDisposable
         (660, KeyCode.Space, 1), (700, KeyCode.Space, 1), (740, KeyCode.Space, 1), (820, KeyCode.Space, 1),
         (900, KeyCode.Space, 1), (1100, KeyCode.Space, 1), (1140, KeyCode.Space, 1), (1260, KeyCode.Space, 1),
         (1340, KeyCode.Space, 1), (1460, KeyCode.Space, 1), (1500, KeyCode.A, 1), (1580, KeyCode.Space, 1),
-        (1620, KeyCode.Space, 1), (1660, KeyCode.Space, 1), (1700, KeyCode.Space, 1), (1740, KeyCode.Space, 1),
+        (1620, KeyCode.Space, 1), (1660, KeyCode.Space, 1), (1700, KeyCode.Space, 1),
         (1900, KeyCode.Tab, 1), (2000, KeyCode.Tab, 1), (2060, KeyCode.C, 1), (2100, KeyCode.Space, 1),
         (2140, KeyCode.Space, 1), (2180, KeyCode.Space, 1), (2220, KeyCode.Space, 1), (2260, KeyCode.Space, 1),
     };
