@@ -1,22 +1,17 @@
-// Stands in for the Unity engine: ParticleSystem keeps its settings and the particles set on it;
-// it emits nothing, and only ages the particles it holds.
-using System.Collections.Generic;
-
+// Stands in for the Unity engine: ParticleSystem takes its settings and draws nothing; it emits no
+// particles, so it never has any to give.
 namespace UnityEngine
 {
     public class ParticleSystem : Component
     {
         public struct MinMaxCurve
         {
-            internal float constantMin, constantMax;
-            public MinMaxCurve(float min, float max) { constantMin = min; constantMax = max; }
+            public MinMaxCurve(float min, float max) { }
         }
 
         public struct MainModule
         {
-            readonly ParticleSystem m_System;
-            internal MainModule(ParticleSystem s) { m_System = s; }
-            public MinMaxCurve startSize { get => m_System.m_StartSize; set => m_System.m_StartSize = value; }
+            public MinMaxCurve startSize { get => default; set { } }
         }
 
         public struct Particle
@@ -24,32 +19,11 @@ namespace UnityEngine
             public float remainingLifetime;
         }
 
-        MinMaxCurve m_StartSize = new MinMaxCurve(1, 1);
-        List<Particle> m_Particles = new List<Particle>();
-
-        public MainModule main => new MainModule(this);
+        public MainModule main => new MainModule();
         public void Play() { }
 
-        public int GetParticles(Particle[] particles)
-        {
-            int n = System.Math.Min(particles.Length, m_Particles.Count);
-            m_Particles.CopyTo(0, particles, 0, n);
-            return n;
-        }
+        public int GetParticles(Particle[] particles) => 0;
 
-        public void SetParticles(Particle[] particles, int size)
-        {
-            m_Particles = new List<Particle>(particles[..size]);
-        }
-
-        internal override void EngineUpdate()
-        {
-            for (int i = m_Particles.Count - 1; i >= 0; i--)
-            {
-                Particle p = m_Particles[i];
-                p.remainingLifetime -= Time.deltaTime;
-                if (p.remainingLifetime <= 0) m_Particles.RemoveAt(i); else m_Particles[i] = p;
-            }
-        }
+        public void SetParticles(Particle[] particles, int size) { }
     }
 }
