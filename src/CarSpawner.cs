@@ -17,16 +17,19 @@ public class CarSpawner : MonoBehaviour
             m_SpawnZone.transform.position.y + (car.m_TopLane ? 1 : -1) * (m_SpawnZone.size.y / 2.0f),
             m_SpawnZone.transform.position.z);
 
-        // m_LastSpawnTime is passed as the car's wait in seconds, and it grows by 3 each time a
-        // respawn comes within 3 seconds of it, so the waits lengthen when respawns arrive close
-        // together.
+        // m_LastSpawnTime is when the last respawned car sets off. A respawn within 3 seconds of
+        // it sets off 3 seconds after it, so close respawns are spaced; a later one sets off now.
         const float MIN_TIME = 3.0f;
         if ((Time.time - m_LastSpawnTime) < MIN_TIME)
         {
             m_LastSpawnTime += MIN_TIME;
         }
+        else
+        {
+            m_LastSpawnTime = Time.time;
+        }
 
-        car.Respawn(m_LastSpawnTime);
+        car.Respawn(m_LastSpawnTime - Time.time);
     }
 
 }

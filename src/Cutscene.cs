@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Ink.Runtime;
@@ -233,9 +234,9 @@ public class Cutscene : MonoBehaviour
 	{
 		if(entity == "healthBonus")
 		{
-			// The second argument carries a number here, not an animation name. float.Parse uses
-			// the current culture and throws on bad text.
-			var amount = float.Parse(animationName);
+			// The second argument carries a number here, not an animation name, with a dot
+			// decimal whatever the system's culture. float.Parse throws on bad text.
+			var amount = float.Parse(animationName, CultureInfo.InvariantCulture);
 			Game.SaveData.healthBonus += amount;
 			return;
 		}
@@ -264,7 +265,7 @@ public class Cutscene : MonoBehaviour
 			var parts = animationName.Split('_');
 			var ent = getEntity(parts[0]);
 			var scale = ent.transform.localScale;
-			scale.y = float.Parse(parts[1]);
+			scale.y = float.Parse(parts[1], CultureInfo.InvariantCulture);
 			ent.transform.localScale = scale;
 			return;
 		}
@@ -555,7 +556,7 @@ public class Cutscene : MonoBehaviour
 		{
 			if(musicName.StartsWith("volumeFade_"))
 			{
-				var volume = float.Parse(musicName.Split('_')[1]);
+				var volume = float.Parse(musicName.Split('_')[1], CultureInfo.InvariantCulture);
 				Game.Audio.PendingMusicVolume = volume;
 				return;
 			}
@@ -564,7 +565,7 @@ public class Cutscene : MonoBehaviour
 				var pName = musicName.Split('_')[1];
                 // Expects "param_name_value". A name that itself contains "_" would be split
                 // wrongly.
-                var value = float.Parse(musicName.Split('_')[2]);
+                var value = float.Parse(musicName.Split('_')[2], CultureInfo.InvariantCulture);
                 Game.Audio.SetMusicParam(pName, (value));
 				return;
 			}
@@ -584,7 +585,7 @@ public class Cutscene : MonoBehaviour
 	{
 		if (pointName.StartsWith("zoom_"))
 		{
-			var zoom = float.Parse(pointName.Split('_')[1]);
+			var zoom = float.Parse(pointName.Split('_')[1], CultureInfo.InvariantCulture);
 			Game.Instance.m_CameraController.setZoom(zoom);
 			return;
 		}

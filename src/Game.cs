@@ -175,7 +175,7 @@ public class Game : MonoBehaviour
                 }
                 else if (RoomList.currentRoom && 
                     RoomList.currentRoom.m_Dialogues != null &&
-                    RoomList.currentRoom.m_Dialogues.Count > 0)
+                    RoomList.currentRoom.m_Dialogues.Exists(x => x!=null && x.containsTrigger(id)))
                 {
                     var dialogueInRoom = RoomList.currentRoom.m_Dialogues.Find(
                         x => x!=null && x.containsTrigger(id));

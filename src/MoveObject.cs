@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// Moves an object through m_Targets in order at m_Speed, flipping to face each target, then plays
@@ -56,7 +57,7 @@ public class MoveObject : MonoBehaviour
             string[] toks = anims.Split(':');
             // The speed is set so the whole path takes this duration. For example, 120 units with
             // "3:" gives 40 units per second.
-            duration = float.Parse(toks[0]);
+            duration = float.Parse(toks[0], CultureInfo.InvariantCulture);
             anim_names = toks[1].Split(',');
         }
         else

@@ -44,7 +44,7 @@ public class NPC : MonoBehaviour
             // Switches animation only when the talking state changes, so the animation isn't
             // restarted every frame.
             bool isTalking = (m_Dialogue != null) && (m_Dialogue.isPlaying);
-            if (m_Talking != isTalking)
+            if (m_Animation && m_Talking != isTalking)
             {
                 m_Talking = isTalking;
                 if (m_Talking)

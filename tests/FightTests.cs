@@ -29,6 +29,8 @@ public class FightTests
     public void RingIsWonByParriesAGuardBreakAttacksAndTheUltra()
     {
         using var run = Load("Ring");
+        // A room dialogue without the smak talk's triggers leaves them to the Combat's smak talk.
+        RoomList.currentRoom.m_Dialogues.Add(Make.Dialogue("RingTalk", RoomList.currentRoom.gameObject, "Shopkeeper"));
         var combat = Combat.Instance;
         var player = combat.player;
         var enemy = combat.enemy;

@@ -1,5 +1,6 @@
 // Jobs 2, 11, 12 and 22: New Game plays Ch1Intro in Town/Street (lines, a choice, the task, tags, the
 // cutscene commands), and after a finished run Left Control fast-forwards it.
+using System.Globalization;
 using UnityEngine;
 using Xunit;
 using static GameRun;
@@ -123,6 +124,26 @@ public class NewGameStoryTests : System.IDisposable
         StepTo(1420);
         Near(Game.player.gameObject, 120, -20, 1);
         Assert.Contains("SET MUSIC intensity = 1", run.Log);
+
+        // On a system whose decimal separator is a comma, the story's numbers still read with a dot.
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            float bonus = Game.SaveData.healthBonus;
+            Game.cutscene.play("healthBonus", "0.5");
+            Game.cutscene.play("scaleY", "Crate_0.5");
+            Game.cutscene.music("volumeFade_0.5");
+            Game.cutscene.music("param_intensity_0.5");
+            Assert.Equal(bonus + 0.5f, Game.SaveData.healthBonus);
+            Assert.Equal(0.5f, GameObject.Find("Crate").transform.localScale.y);
+            Assert.Equal(0.5f, Game.Audio.PendingMusicVolume);
+            Assert.Contains("SET MUSIC intensity = 0,5", run.Log);   // logged in the system's culture
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]

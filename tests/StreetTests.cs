@@ -77,6 +77,19 @@ public class StreetTests
             Assert.InRange(pitch, 1.3f, 1.7f);
             Assert.Contains("FMOD start event:/street/footstep", run.Log);
             Assert.Contains(van.GetComponent<SpriteRenderer>().sprite, Game.Instance.m_CarSkins);
+            // Cars respawned together set off 3 seconds (180 frames) apart.
+            int Waits(GameObject car)
+            {
+                float x = car.transform.position.x;
+                int frames = 0;
+                for (; frames < 400 && car.transform.position.x == x; frames++) run.Frames(1);
+                return frames;
+            }
+            var taxi = Find("Taxi");
+            Find("Traffic").GetComponent<CarSpawner>().RespawnCar(van.GetComponent<Car>());
+            Find("Traffic").GetComponent<CarSpawner>().RespawnCar(taxi.GetComponent<Car>());
+            Waits(van);
+            Assert.InRange(Waits(taxi), 175, 185);
             Assert.Contains("DESPAWN Walkers", run.Log);
             Assert.Equal(2, Find("Walkers").transform.GetComponentsInChildren<NPC>().Length);
             Assert.Contains(Engine.AllObjects(), o => o.name.StartsWith("Taxi_") && o.GetComponent<SpriteRenderer>().color.a < 0.5f);
@@ -189,6 +202,17 @@ public class StreetTests
             Assert.True(outward == null);
             Assert.Equal(despawns + 1, run.Count("DESPAWN Walkers"));
             Assert.Equal(2, Find("Walkers").transform.GetComponentsInChildren<NPC>().Length);
+
+            // A walker with no animation stands while its dialogue plays, and walks on after it.
+            var talker = Make.Dialogue("Talker", Find("Walkers").transform.parent.gameObject, "Shopkeeper");
+            talker.gameObject.AddComponent<NPC>();
+            run.Frames(1);
+            talker.StartDialogue("talk_shopkeeper");
+            float x = talker.transform.position.x;
+            run.Frames(5);
+            Assert.Equal(x, talker.transform.position.x);
+            run.Talk();
+            Assert.NotEqual(x, talker.transform.position.x);
         }
     }
 }
