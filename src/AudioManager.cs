@@ -85,14 +85,14 @@ public class AudioManager : MonoBehaviour
     {
         PLAYBACK_STATE pbState = PLAYBACK_STATE.PLAYING;
         musicEvent.getPlaybackState(out pbState);
-        // Any non-stopped state counts as playing, so the old track fades out and is released
-        // before the new one starts.
+        // Any non-stopped state counts as playing, so the old track fades out. The old instance,
+        // also one that ended by itself, is released before the new one starts.
         if (pbState != PLAYBACK_STATE.STOPPED)
         {
             Debug.Log("STOP MUSIC");
             musicEvent.stop(STOP_MODE.ALLOWFADEOUT);
-            musicEvent.release();
         }
+        musicEvent.release();
 
         string path = musicName;
         if (!path.StartsWith("event:"))

@@ -34,11 +34,12 @@ public class CombatAnimationListener : MonoBehaviour
 		Combat.onEnemyAttackHit(Combat.enemy.currentAttackEffectPrefab, damage, false);
 	}
 
-	/// <summary>
-	/// Unlike Hit and HitUnblockable, this has no check that Combat exists or is active.
-	/// </summary>
 	public void HitDamage(float damage)
 	{
+		if (!Combat || !Combat.gameObject.activeSelf)
+		{
+			return;
+		}
 		Combat.onEnemyAttackHit(Combat.enemy.currentAttackEffectPrefab, damage, true);
 	}
 

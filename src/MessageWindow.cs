@@ -152,7 +152,7 @@ public class MessageWindow : MonoBehaviour
 				
 				portraitName = "Brain";
 
-				RegExp.Match thinkMatch = m_REthink.Match(message);
+				RegExp.Match thinkMatch = m_REthink.Match(message.Trim());
 
 				message = thinkMatch.Groups[1].Value;
 

@@ -103,9 +103,8 @@ public class MoveObject : MonoBehaviour
         int numParticlesAlive = ps.GetParticles(particles);
         if (numParticlesAlive > 0)
         {
-            // The integer Range excludes its upper bound, so the last live particle is never
-            // picked. With exactly one particle, index 0 is used.
-            int index = Random.Range(0, numParticlesAlive - 1);
+            // The integer Range excludes its upper bound, so any live particle can be picked.
+            int index = Random.Range(0, numParticlesAlive);
             particles[index].remainingLifetime = 0.1f;
             ps.SetParticles(particles, numParticlesAlive);
         }
