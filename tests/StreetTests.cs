@@ -86,8 +86,9 @@ public class StreetTests
                 return frames;
             }
             var taxi = Find("Taxi");
-            Find("Traffic").GetComponent<CarSpawner>().RespawnCar(van.GetComponent<Car>());
-            Find("Traffic").GetComponent<CarSpawner>().RespawnCar(taxi.GetComponent<Car>());
+            var traffic = Find("Traffic").GetComponent<CarSpawner>();
+            traffic.RespawnCar(van.GetComponent<Car>());
+            traffic.RespawnCar(taxi.GetComponent<Car>());
             Waits(van);
             Assert.InRange(Waits(taxi), 175, 185);
             Assert.Contains("DESPAWN Walkers", run.Log);
