@@ -1,4 +1,4 @@
-// Town/Street, quest triggers and street life (jobs 14 and 15): the triggers stand on the pavement
+// Town/Street, quest triggers and street life: the triggers stand on the pavement
 // west of StreetEast (y -58..18, x -150..150, east of the railing), off the line y = -20 that the ways
 // from StreetStart and StreetEast to the hops, the shop and the ring take, and fire Ch1Intro's
 // street_ knots (Ch1Intro_Quests.ink); walkers, cars, the skyline and posters live around them.
@@ -14,7 +14,7 @@ public static partial class Scenes
         // A Dialogue of the scene on Ch1Intro's story, which the TestQuests' actions start.
         var talk = Make.Dialogue("StreetTalk", go, "Ch1Intro");
 
-        // Job 14. The step counter and the timer count from the player's step into the puddle.
+        // The step counter and the timer count from the player's step into the puddle.
         var wetShoes = StreetTest(Make.Obj("WetShoes", go), "Ch1Intro/street_puddle");
         var steps = Make.Obj("StepCounter", wetShoes.gameObject, 0, 0, false).AddComponent<QuestStepCounter>();
         steps.Trigger = "street_steps";
@@ -99,7 +99,7 @@ public static partial class Scenes
         row.TilesSprites = Make.Sprites("tv_tile_0", "tv_tile_1");
         wall.AddComponent<TransitionWall>().RowPrefab = row;
 
-        // Job 15. Posters by chapter and by story rules ("N:" only in chapter N, "!" not, "a|b" either).
+        // Posters by chapter and by story rules ("N:" only in chapter N, "!" not, "a|b" either).
         StreetFilter("SalePoster", go, -120, 40, 1, 1);
         StreetFilter("ElectionPoster", go, -60, 40, 2, 1000);
         StreetFilter("LukaBike", go, 180, 14, 1, 1000, "!Ch1Intro/use_phone");

@@ -1,4 +1,4 @@
-// Jobs 18 (credits), 5 (New Game+) and 21 (achievements): the fight's combat_win goes to
+// Credits, New Game+ and achievements: the fight's combat_win goes to
 // Limbic/CouncilLounge, whose entry plays Ch13Ending, which goes to the credits.
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// Jobs 16, 17 and 21: the fights in Town's Ring (Masta: an EnemyConfig, smak talk) and Yard (Thug: a
+// The fights in Town's Ring (Masta: an EnemyConfig, smak talk) and Yard (Thug: a
 // CombatPatternConfig, orb spawners), then the rules a fight rests on. Each test loads its fight
 // room as the debug menu would (a story point) and plays it with keys.
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Jobs 2, 11, 12 and 22: New Game plays Ch1Intro in Town/Street (lines, a choice, the task, tags, the
+// New Game plays Ch1Intro in Town/Street (lines, a choice, the task, tags, the
 // cutscene commands), and after a finished run Left Control fast-forwards it.
 using System.Globalization;
 using UnityEngine;

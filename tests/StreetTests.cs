@@ -1,4 +1,4 @@
-// Jobs 14 (quest triggers) and 15 (street life) in Town/Street, and the rules they rest on:
+// Quest triggers and street life in Town/Street, and the rules they rest on:
 // QuestCollider's message wait, TestQuest's once / inverse / not-actions, ChapterFilter's rules,
 // the walkers' despawn side.
 using System.Linq;

@@ -1,4 +1,4 @@
-// Jobs 1, 3, 5 (menu), 6, 7 and 20: the title screen, its menu, boxes, options and music.
+// The title screen, its menu, boxes, options and music.
 using UnityEngine;
 using Xunit;
 using static GameRun;

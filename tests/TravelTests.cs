@@ -1,4 +1,4 @@
-// Jobs 4, 8, 9, 10, 13, 19 and 20: walking, interacting, room travel (portals, Door, Elevator,
+// Walking, interacting, room travel (portals, Door, Elevator,
 // HopTrigger, Train), the rooms' and the story's music, saving on the way, Continue, pause. Each starts
 // at a story point of Ch1Intro, as the debug menu would, then walks with the arrows.
 using UnityEngine;
