@@ -133,7 +133,7 @@ public class CombatEnemy : MonoBehaviour
 
     private int sameTilesRepeat = 0;
 
-    private float MAX_HP = 0;
+    private float m_MaxHP = 0;
 
     private UpdateDepth m_UpdateDepth;
 
@@ -205,7 +205,7 @@ public class CombatEnemy : MonoBehaviour
             m_HP = GetStageHPSum(patternConfig.stages.Count);
         }
 
-        MAX_HP = m_HP;
+        m_MaxHP = m_HP;
         m_TargetTiles = new List<int>();
         RecoverySpeed = 1;
 
@@ -375,7 +375,7 @@ public class CombatEnemy : MonoBehaviour
             // Stages are HP bands laid end to end. When total damage passes the sum of HP for
             // stages 0..stageIndex, the next stage starts. With stage HPs 100 and 100, taking more
             // than 100 damage moves stage 0 to stage 1.
-            float damageTaken = MAX_HP - m_HP;
+            float damageTaken = m_MaxHP - m_HP;
             int totalStageCount;
             if (config) {
                 totalStageCount = config.stages.Count;
@@ -610,7 +610,7 @@ public class CombatEnemy : MonoBehaviour
         }
 
         // Moves 30*deltaTime of the remaining distance toward the target. At 60 fps that is half
-        // the gap each frame, and past about 33 fps it is at least the full gap, so it snaps.
+        // the gap each frame, and at 30 fps or less it is at least the full gap, so it snaps.
         tp = Vector3.Lerp(transform.position, tp, Time.deltaTime * 30);
         transform.position = tp;
         if (m_UpdateDepth != null) {
@@ -651,8 +651,7 @@ public class CombatEnemy : MonoBehaviour
 
     private void alignPositionWithAttack() {
         // Assumes m_TargetTiles has at least one entry; an empty list throws here.
-        var tile = m_TargetTiles[0];
-        m_CurrentPosition = tile;
+        m_CurrentPosition = m_TargetTiles[0];
         // Tile 3 has no matching enemy position of its own, so it falls back to the central
         // position 1.
         if (m_CurrentPosition == 3) {
@@ -773,13 +772,13 @@ public class CombatEnemy : MonoBehaviour
             break;
         case State.SIGNAL_ATTACK:
         case State.FAST_LINK:
-            if ((bool)altGuard && AltAttack) {
+            if (altGuard && AltAttack) {
                 m_CurrentPosition = 1;
             } else {
                 doRandomStep();
             }
 
-            float flashDuration = 1f;
+            float flashSpeed = 1f;
 
             // A nonzero wait replaces the normal signal time as m_Timer. FAST_LINK uses 0.25 s,
             // and step speed and Consecutive style override that for configured enemies.
@@ -796,17 +795,17 @@ public class CombatEnemy : MonoBehaviour
             }
 
             if (config) {
-                bool preventFollow = false;
-                bool hasTiles = true;
+                bool followPlayer = false;
+                bool pickNewTiles = true;
                 if (CurrentStep.Speed == EnemyConfig.Speed.Instant) {
-                    flashDuration = 3f;
+                    flashSpeed = 3f;
                     flashSignalWaitDuration = 0.2f;
                 }
                 else if (CurrentStep.Speed == EnemyConfig.Speed.Fast) {
-                    flashDuration = 2f;
+                    flashSpeed = 2f;
                     flashSignalWaitDuration = flashSignalDuration * 0.5f;
                 } else if (CurrentStep.Speed == EnemyConfig.Speed.Pierce) {
-                    flashDuration = 4f;
+                    flashSpeed = 4f;
                     flashSignalWaitDuration = 0.2f;
                 }
 
@@ -819,21 +818,21 @@ public class CombatEnemy : MonoBehaviour
                 // StartStep.
                 if (CurrentStep.Repeat > 1) {
                     if (sameTilesRepeat > 0) {
-                        hasTiles = false;
+                        pickNewTiles = false;
                     }
 
                     sameTilesRepeat++;
                 }
 
-                if (hasTiles) {
+                if (pickNewTiles) {
                     SelectRandomTiles(CurrentStep.Tiles, (CombatAction.CombatActionDirection)CurrentStep.Direction);
-                    preventFollow = CurrentStep.Style == EnemyConfig.Style.Follow;
+                    followPlayer = CurrentStep.Style == EnemyConfig.Style.Follow;
                 }
 
                 // With Follow style, if the random tiles miss the player, one random tile, or all
                 // of them for a single-tile step, is swapped for the player's current tile. The
                 // tile count stays the same unless the lane pairing adds one.
-                if (preventFollow && !m_TargetTiles.Contains(Combat.player.currentTile)) {
+                if (followPlayer && !m_TargetTiles.Contains(Combat.player.currentTile)) {
 
                     if (CurrentStep.Tiles == 1) {
                         m_TargetTiles.Clear();
@@ -863,7 +862,7 @@ public class CombatEnemy : MonoBehaviour
                     alignPositionWithAttack();
                 }
             }
-            Combat.flashTiles(m_TargetTiles, flashDuration);
+            Combat.flashTiles(m_TargetTiles, flashSpeed);
             playAnim(isFrenzy ? "stabfrenzy" : "twirl");
 
             if (flashSignalWaitDuration > 0) {
@@ -996,7 +995,7 @@ public class CombatEnemy : MonoBehaviour
 
         List<int> tilePool = null;
 
-        bool allowRepeat = false;
+        bool pairTiles1And3 = false;
 
         switch (direction) {
         case CombatAction.CombatActionDirection.Above:
@@ -1006,7 +1005,7 @@ public class CombatEnemy : MonoBehaviour
         case CombatAction.CombatActionDirection.Front:
         case CombatAction.CombatActionDirection.Back:
             tilePool = new List<int>{0, 1, 2};
-            allowRepeat = true;
+            pairTiles1And3 = true;
             break;
         }
 
@@ -1021,7 +1020,7 @@ public class CombatEnemy : MonoBehaviour
 
         // Front and Back treat tiles 1 and 3 as one lane, so if either is picked both are struck.
         // Removing and re-adding keeps them unique and at the end of the list.
-        if (allowRepeat) {
+        if (pairTiles1And3) {
             if (m_TargetTiles.Contains(1) || m_TargetTiles.Contains(3)) {
                 m_TargetTiles.Remove(1);
                 m_TargetTiles.Remove(3);
@@ -1121,19 +1120,19 @@ public class CombatEnemy : MonoBehaviour
         float criticalChance = heavy ? 0.15f : 0.05f;
         float activationRoll = UnityEngine.Random.value;
         // 15% crit chance on heavy hits and 5% otherwise. Ultra never crits.
-        bool damageBoost = activationRoll < criticalChance;
+        bool critical = activationRoll < criticalChance;
 
         if (ultra) {
-            damageBoost = false;
+            critical = false;
         }
 
-        if (damageBoost) {
+        if (critical) {
             damage *= 1.4f;
         }
 
-        Game.UI.m_CombatUI.ShowDamage(GetHittablePosition(), damage, damageBoost);
+        Game.UI.m_CombatUI.ShowDamage(GetHittablePosition(), damage, critical);
 
-        bool wasHealthy = m_HP > MAX_HP * 0.75f;
+        bool wasHealthy = m_HP > m_MaxHP * 0.75f;
 
         if (AltGuardActive) {
             altGuardHP = Mathf.MoveTowards(altGuardHP, 0, 10);
@@ -1173,7 +1172,7 @@ public class CombatEnemy : MonoBehaviour
                 AudioHurtCooldown = 3;
             }
 
-            bool stillHealthy = m_HP > MAX_HP * 0.75f;
+            bool stillHealthy = m_HP > m_MaxHP * 0.75f;
 
             // Fires only when HP first drops below 75% of max, not on each hit after that.
             if (wasHealthy && !stillHealthy) {
@@ -1378,11 +1377,11 @@ public class CombatEnemy : MonoBehaviour
     }
 
     private void NextAction() {
-        int triggerCount;
+        int actionCount;
         if (config) {
-            triggerCount = Sequence.Steps.Count;
+            actionCount = Sequence.Steps.Count;
         } else {
-            triggerCount = Pattern.actions.Count;
+            actionCount = Pattern.actions.Count;
         }
 
         actionIndex++;
@@ -1391,7 +1390,7 @@ public class CombatEnemy : MonoBehaviour
 
         // The sequence also ends early if the player dies or starts a special attack. A finished
         // sequence always goes back to IDLE.
-        if (actionIndex >= triggerCount || !Combat.player.alive
+        if (actionIndex >= actionCount || !Combat.player.alive
             || Combat.player.state == CombatPlayer.State.ATTACK_SPECIAL
             || Combat.player.state == CombatPlayer.State.ATTACK_SPECIAL_INTRO
             ) {
@@ -1484,8 +1483,8 @@ public class CombatEnemy : MonoBehaviour
     }
 
     private void SpawnAttacks(Sprite sprite, float damage, State attackGrade) {
-        string size = string.Empty;
-        bool verticalLayout = false;
+        string animationName = string.Empty;
+        bool horizontalAttack = false;
 
         CombatAction.CombatActionDirection direction;
         float speed = 1;
@@ -1507,18 +1506,18 @@ public class CombatEnemy : MonoBehaviour
 
         switch(direction) {
         case CombatAction.CombatActionDirection.Above:
-            size = "attackAbove";
+            animationName = "attackAbove";
             break;
         case CombatAction.CombatActionDirection.Front:
-            size = "attackFront";
-            verticalLayout = true;
+            animationName = "attackFront";
+            horizontalAttack = true;
             break;
         case CombatAction.CombatActionDirection.Below:
-            size = "attackBelow";
+            animationName = "attackBelow";
             break;
         case CombatAction.CombatActionDirection.Back:
-            size = "attackBack";
-            verticalLayout = true;
+            animationName = "attackBack";
+            horizontalAttack = true;
             break;
         }
 
@@ -1527,6 +1526,6 @@ public class CombatEnemy : MonoBehaviour
             damage = Mathf.Max(damage, config.attackMinDamage);
         }
 
-        Combat.SpawnAttacks(m_TargetTiles, sprite, damage, size, attackGrade, verticalLayout, direction, speed);
+        Combat.SpawnAttacks(m_TargetTiles, sprite, damage, animationName, attackGrade, horizontalAttack, direction, speed);
     }
 }

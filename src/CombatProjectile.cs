@@ -25,7 +25,7 @@ public class CombatProjectile : MonoBehaviour
             // it arrives.
             if (targetEnemyPosition == combat.enemy.currentPosition && !combat.enemy.Unhittable)
             {
-                if (combat.enemy.UnhittableOnCentralTile == true && combat.enemy.currentPosition == 1)
+                if (combat.enemy.UnhittableOnCentralTile && combat.enemy.currentPosition == 1)
                 {
                     // central tile safety
                 }
@@ -47,15 +47,15 @@ public class CombatProjectile : MonoBehaviour
         {
             // Before reaching the enemy, an orb in the same lane absorbs the shot; return stops
             // checking further spawners after the projectile is destroyed.
-            foreach (var obj in combat.spawners)
+            foreach (var spawner in combat.spawners)
             {
-                if (obj.SpawnedObjectHittable == null)
+                if (spawner.SpawnedObjectHittable == null)
                     continue;
-                if (targetEnemyPosition == obj.LanePosition)
+                if (targetEnemyPosition == spawner.LanePosition)
                 {
-                    if (transform.position.x > obj.SpawnedObjectHittable.transform.position.x)
+                    if (transform.position.x > spawner.SpawnedObjectHittable.transform.position.x)
                     {
-                        obj.ObjectHit(m_Damage);
+                        spawner.ObjectHit(m_Damage);
                         Destroy(gameObject);
                         return;
                     }

@@ -32,7 +32,7 @@ public class EnemyObjectSpawner : MonoBehaviour
         // the cycle elapsed.
         if (timer > SpawnCycle)
         {
-            if (Combat.Instance.combatPaused == false)
+            if (!Combat.Instance.combatPaused)
                 Spawn();
         }
         if (spawnedObjectContainer != null)
