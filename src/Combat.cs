@@ -206,16 +206,16 @@ public class Combat : MonoBehaviour
 				// example, with SmakModValue 1, full hp (x0.75) and RecoverySpeed 1, the rate is
 				// 11.25 per second, so a turn from 0 lasts about 8.9 s. The turn ends at 100 once
 				// the player is idle.
-				float m = 15 * enemy.SmakModValue;
+				float refillRate = 15 * enemy.SmakModValue;
 				
-				if (player.hpRatio >= 1f) m *= 0.75f;
-				if (combatPaused) m = 0;
+				if (player.hpRatio >= 1f) refillRate *= 0.75f;
+				if (combatPaused) refillRate = 0;
 				
-				m *= enemy.RecoverySpeed;
+				refillRate *= enemy.RecoverySpeed;
 				
-				if (enemy.config) m *= (enemy.isFrenzy ? enemy.config.guardMeterRage : enemy.config.guardMeterNormal);
+				if (enemy.config) refillRate *= (enemy.isFrenzy ? enemy.config.guardMeterRage : enemy.config.guardMeterNormal);
 			
-				m_Momentum = Mathf.MoveTowards(m_Momentum, 100f, Time.deltaTime * m);
+				m_Momentum = Mathf.MoveTowards(m_Momentum, 100f, Time.deltaTime * refillRate);
 
 				if (m_Momentum >= 100 && player.state == CombatPlayer.State.IDLE)
 				{
@@ -258,8 +258,8 @@ public class Combat : MonoBehaviour
 
 				// Decay slows as SmakModValue grows. For example, SmakModValue 2 gives 4 points
 				// per second.
-				float s = 8f / enemy.SmakModValue;
-				if (combatPaused) s = 0;
+				float decayRate = 8f / enemy.SmakModValue;
+				if (combatPaused) decayRate = 0;
 
 				var momentumDowntimeThreshold = 1f;
 
@@ -267,9 +267,9 @@ public class Combat : MonoBehaviour
 				{
 					if (!combatPaused)
 					{
-						var bonus = 3f + enemy.MeterRechargeSpeedBonus;
+						var rechargeSpeed = 3f + enemy.MeterRechargeSpeedBonus;
 
-						m_Momentum = Mathf.MoveTowards(m_Momentum, 100f, Time.deltaTime * bonus);
+						m_Momentum = Mathf.MoveTowards(m_Momentum, 100f, Time.deltaTime * rechargeSpeed);
 					}
 				}
 				else
@@ -315,7 +315,7 @@ public class Combat : MonoBehaviour
 						{
 							// Without regen, the meter decays toward 1, never 0, so only parries
 							// can finish the guard off.
-							m_Momentum = Mathf.MoveTowards(m_Momentum, momentumDowntimeThreshold, Time.deltaTime * s);
+							m_Momentum = Mathf.MoveTowards(m_Momentum, momentumDowntimeThreshold, Time.deltaTime * decayRate);
 						}
 					}
 				}
@@ -338,11 +338,11 @@ public class Combat : MonoBehaviour
 						Debug.Log("DMG BUFF!! " + enemy.DamageBuff);
 						m_Momentum = 0;
 						
-						var obj = Utils.duplicate(config.UltraDrainPopup, transform);
-						obj.transform.position = enemy.transform.position;
+						var drainPopup = Utils.duplicate(config.UltraDrainPopup, transform);
+						drainPopup.transform.position = enemy.transform.position;
 						
 						Game.Audio.PlaySound("combat/ultra_meter_drain");
-						Object.Destroy(obj, 4);
+						Object.Destroy(drainPopup, 4);
 					}
 				}
 				else
@@ -453,7 +453,7 @@ public class Combat : MonoBehaviour
 			targetPosition,
 			m_PlayerJump);
 
-		// parabola
+		// jump height
 		var playerModelPosition = player.GetTransform().localPosition;
 		// The jump height is a triangle peaking at 20 when progress is 0.5, and it returns to 0 at
 		// both ends.
@@ -579,7 +579,7 @@ public class Combat : MonoBehaviour
 
 	void Update()
 	{
-		if (Game.UI.pause.IsVisible == true)
+		if (Game.UI.pause.IsVisible)
 			return;
 
 		updateState();
@@ -668,22 +668,22 @@ public class Combat : MonoBehaviour
 	{
 		// Ultimate attacks, enemies with parry disabled and attacks flagged unblockable cannot be
 		// parried.
-		var safe = enemy.state != CombatEnemy.State.ATTACK_ULT && enemy.ParryEnabled && !m_DangerUnblockable;
+		var parryable = enemy.state != CombatEnemy.State.ATTACK_ULT && enemy.ParryEnabled && !m_DangerUnblockable;
 
 		if (enemy.altGuard && enemy.AltAttack)
 		{
-			safe = false;
+			parryable = false;
 		}
 
 		if (enemy.config && enemy.config.plusRageNoParry && Game.Options.GetDifficulty() == Game.Difficulty.Hard &&
 		    enemy.StageIndex > 0)
 		{
-			safe = false;
+			parryable = false;
 		}
 
 		// A parry needs the player in the PARRY state, a parryable attack, and the right tile. A
 		// failed check falls through to the hit test below.
-		if (player.state == CombatPlayer.State.PARRY && safe && HasParried(player.currentTile))
+		if (player.state == CombatPlayer.State.PARRY && parryable && HasParried(player.currentTile))
 		{
 			Debug.Log("PARRY SUCCESS! =================");
 			setDangerZoneOff(false);

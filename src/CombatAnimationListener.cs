@@ -48,7 +48,7 @@ public class CombatAnimationListener : MonoBehaviour
 		Combat.player.OnEnemyHit(Combat.config.haruSpecialDamage, false, true, false, false, true);
 	}
 
-	public void OnEnemyHitNamed(string attckName)
+	public void OnEnemyHitNamed(string attackName)
 	{
 		// The attack name is not used; every named hit deals a flat 5 damage.
 		Combat.player.OnEnemyHit(5f, false, false, false, true, false);
@@ -61,10 +61,10 @@ public class CombatAnimationListener : MonoBehaviour
 
 	public void PlayAnim(int childIndex)
 	{
-		base.transform.GetChild(childIndex).gameObject.SetActive(true);
+		transform.GetChild(childIndex).gameObject.SetActive(true);
 		// The child is activated first so its AnimatedSprite is on an active object when Play
 		// runs.
-		base.transform.GetChild(childIndex).GetComponent<AnimatedSprite>().Play(null, 1f);
+		transform.GetChild(childIndex).GetComponent<AnimatedSprite>().Play(null, 1f);
 	}
 
 	public void OnEvent(string eventName)
@@ -79,7 +79,7 @@ public class CombatAnimationListener : MonoBehaviour
 	public void EnemyComeNear()
 	{
 		// The enemy is sent 30 units to the right of this object, not to a fixed arena point.
-		Combat.enemy.SetTargetPosition(true, base.transform.position + 30f * Vector3.right);
+		Combat.enemy.SetTargetPosition(true, transform.position + 30f * Vector3.right);
 	}
 
 	public void EnemyAnimation(string animation)
@@ -94,7 +94,7 @@ public class CombatAnimationListener : MonoBehaviour
 
 	public void DangerOff()
 	{
-		if ((bool)Combat.Instance && Combat.Instance.gameObject.activeInHierarchy)
+		if (Combat.Instance && Combat.Instance.gameObject.activeInHierarchy)
 		{
 			Combat.Instance.DangerOff();
 		}
@@ -115,17 +115,17 @@ public class CombatAnimationListener : MonoBehaviour
 
 	public void SetTileConfuse()
 	{
-		int tileIndex = GetTileIndex(base.transform.position);
+		int tileIndex = GetTileIndex(transform.position);
 		// Find returns null when no spawner sits on that lane, which would throw here before the
 		// infection is set.
-		Combat.spawners.Find((EnemyObjectSpawner x) => x.LanePosition == tileIndex).ReachedDestination();
+		Combat.spawners.Find(x => x.LanePosition == tileIndex).ReachedDestination();
 		Combat.SetInfected(tileIndex, true, Combat.TileInfection.Anxiety);
 	}
 
 	public void SetTileDepress()
 	{
-		int tileIndex = GetTileIndex(base.transform.position);
-		Combat.spawners.Find((EnemyObjectSpawner x) => x.LanePosition == tileIndex).ReachedDestination();
+		int tileIndex = GetTileIndex(transform.position);
+		Combat.spawners.Find(x => x.LanePosition == tileIndex).ReachedDestination();
 		Combat.SetInfected(tileIndex, true, Combat.TileInfection.Depress);
 	}
 

@@ -356,7 +356,7 @@ public class CombatUI : MonoBehaviour
 		m_PlayerMomentumBar.fillAmount = Mathf.MoveTowards(m_PlayerMomentumBar.fillAmount, m_Combat.momentum / combat.config.playerMomentumMax, Time.deltaTime * 0.5f);
 		// Special is read on a 0 to 100 scale and kept between 0.007 and 0.993 of the bar, so it
 		// never looks fully empty or fully full.
-		m_PlayerSpecialBar.fillAmount = Mathf.MoveTowards(m_PlayerSpecialBar.fillAmount, Mathf.Lerp(0.007f, 0.993f, m_Combat.special / 100f), Time.deltaTime * 1);
+		m_PlayerSpecialBar.fillAmount = Mathf.MoveTowards(m_PlayerSpecialBar.fillAmount, Mathf.Lerp(0.007f, 0.993f, m_Combat.special / 100f), Time.deltaTime);
 		m_HaruGlow.gameObject.SetActive(m_Combat.special >= 100);
 
 		if (m_DamageTimeout > 0)

@@ -63,7 +63,7 @@ public class SmakTalk : MonoBehaviour
 
     public void SmakTalkDone()
     {
-        StartCoroutine(SmatkTalkStop());
+        StartCoroutine(SmakTalkStop());
     }
 
     /// <summary>
@@ -93,7 +93,7 @@ public class SmakTalk : MonoBehaviour
     /// Restores whichever objects the intro swapped, using the same AltSmack check so the pair
     /// stays symmetric.
     /// </summary>
-    IEnumerator SmatkTalkStop()
+    IEnumerator SmakTalkStop()
     {      
         ShowSmakWord("wrap");
         Game.Audio.PlaySound("combat/smakTalk/smak_round");

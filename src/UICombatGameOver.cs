@@ -68,17 +68,17 @@ public class UICombatGameOver : MonoBehaviour
         Game.UI.m_CombatUI.gameObject.SetActive(false);
         string loadingFromScene = UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
 
-        string combatRoom = Game.UI.m_CombatUI.combat.CombatRoom.name;
+        string retryRoom = Game.UI.m_CombatUI.combat.CombatRoom.name;
 
         // A configured game-over room replaces the combat room as the retry destination.
         if (Game.UI.m_CombatUI.combat.GameOverTargetRoom)
         {
-            combatRoom = Game.UI.m_CombatUI.combat.GameOverTargetRoom.name;
+            retryRoom = Game.UI.m_CombatUI.combat.GameOverTargetRoom.name;
 
         }
 
         // Reloads from the current scene into the chosen room.
-        Loading.LoadRemote(loadingFromScene, combatRoom, false, false);
+        Loading.LoadRemote(loadingFromScene, retryRoom, false, false);
     }
 
     public void Hide()
