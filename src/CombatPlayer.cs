@@ -51,7 +51,7 @@ public class CombatPlayer : MonoBehaviour
     private bool flipControls;
     private float infection;
     private float controlsFlipCooldown;
-    public System.Collections.Generic.List<int> AvailableTiles;
+    public List<int> AvailableTiles;
 
     public Combat Combat { get; set; }
     public bool HasAnxiety{ get; set; }
@@ -223,8 +223,7 @@ public class CombatPlayer : MonoBehaviour
                 m_ColorPulse = 0f;
             }
 
-            Color color = Color.Lerp(buffColor, Color.white, Mathf.Abs(m_ColorPulse - 0.5f) * 2f);
-            m_SkinSpriteRenderer.color = color;
+            m_SkinSpriteRenderer.color = Color.Lerp(buffColor, Color.white, Mathf.Abs(m_ColorPulse - 0.5f) * 2f);
         }
     }
 
@@ -295,7 +294,7 @@ public class CombatPlayer : MonoBehaviour
                 if(!Combat.enemy.alive){
                     // Victory waits until the enemy's homerun animation, if it has one, has
                     // finished.
-                    if(!Combat.enemy.HasHomerunAnimation() || Combat.enemy.IsHomerunPlaying() == false) {
+                    if(!Combat.enemy.HasHomerunAnimation() || !Combat.enemy.IsHomerunPlaying()) {
                         switchState(State.VICTORY);
                         return;
                     }
@@ -363,8 +362,8 @@ public class CombatPlayer : MonoBehaviour
                 // blocked, the attack branch below is skipped for that frame too.
                 if (desiredTileIndex != -1 && m_CurrentTileIndex != desiredTileIndex && Combat.state == Combat.State.ENEMY_TURN)
                 {
-                    bool isAnxietySafe = !Game.Instance.smakTalk.IsInProgress && !InputOff;
-                    if (isAnxietySafe)
+                    bool canDodge = !Game.Instance.smakTalk.IsInProgress && !InputOff;
+                    if (canDodge)
                     {
                         Debug.Log("TARGET TILE " + m_TargetTile);
                         m_TargetTile = desiredTileIndex;
@@ -767,7 +766,7 @@ public class CombatPlayer : MonoBehaviour
             }
             // The lerp factor is deltaTime times speed, so the approach slows as the gap shrinks.
             // The slowdown multiplies the dodge speed by the config factor.
-            transform.position = Vector3.Lerp(transform.position, Combat.arena.tiles[m_TargetTile].transform.position, Time.deltaTime * (speed));
+            transform.position = Vector3.Lerp(transform.position, Combat.arena.tiles[m_TargetTile].transform.position, Time.deltaTime * speed);
 
             if(instant)
             {
@@ -836,7 +835,7 @@ public class CombatPlayer : MonoBehaviour
     /// </summary>
     public void OnEnemyHit(float damage, bool checkEnemyPosition, bool onlyPending = true, bool regular = true, bool heavy = false, bool ultra = false )
     {
-        if (m_PendingEnemyHit || onlyPending == false)
+        if (m_PendingEnemyHit || !onlyPending)
         {
             bool isHit = true;
 

@@ -88,11 +88,11 @@ public class Player : MonoBehaviour
 	{
         if (currentSkin != null)
         {
-            bool subris1 = (CurrentDressName != "subris");
-            bool subris2 = (dressName != "subris");
+            bool currentNotSubris = CurrentDressName != "subris";
+            bool newNotSubris = dressName != "subris";
             // Switching into or out of the "subris" dress clears the current task; other dress
             // changes keep it.
-            if(subris1 != subris2)
+            if(currentNotSubris != newNotSubris)
             {
                 Game.SaveData.task = string.Empty;
             }
@@ -227,14 +227,14 @@ public class Player : MonoBehaviour
 		
 		// Normalising keeps diagonal speed equal to straight speed: 90 units/s walking, 180
 		// running, 30 or 60 when drunk.
-		Vector2 diff = (new Vector2(mh, mv)).normalized;
+		Vector2 direction = new Vector2(mh, mv).normalized;
 
         
-        bool walkable = testWalkable(diff.x * speed * Time.deltaTime, diff.y * speed * Time.deltaTime);
+        bool walkable = testWalkable(direction.x * speed * Time.deltaTime, direction.y * speed * Time.deltaTime);
         bool moving = false;
         if (walkable && ControlsEnabled)
 		{
-			Vector3 dp = diff * speed * Time.deltaTime;
+			Vector3 dp = direction * speed * Time.deltaTime;
             dp.z = 0;
 
             WalkedSteps += dp.magnitude;

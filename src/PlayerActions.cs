@@ -143,30 +143,30 @@ public class PlayerActions : PlayerActionSet
     {
         get
         {
-            float p = ((OneAxisInputControl)move_horizontal).Value;
+            float horizontal = move_horizontal.Value;
             // The Win32 check only counts when Unity reports the key up, so a held key Unity
             // misses still gives full deflection; it overrides the axis rather than adding to it.
-            if ((Input.GetKey(KeyCode.RightArrow) == false) && isKeyPressed(RIGHT_ARROW_KEY)) p = 1;
+            if (!Input.GetKey(KeyCode.RightArrow) && isKeyPressed(RIGHT_ARROW_KEY)) horizontal = 1;
             // Checked after the right arrow, so if both are held this way, left wins with -1.
-            if ((Input.GetKey(KeyCode.LeftArrow) == false) && isKeyPressed(LEFT_ARROW_KEY)) p = -1;
+            if (!Input.GetKey(KeyCode.LeftArrow) && isKeyPressed(LEFT_ARROW_KEY)) horizontal = -1;
             // Keyboard and gamepad values are summed and then clamped, e.g. 1 + 0.6 gives 1 and -1
             // + 1 gives 0.
-            return Mathf.Clamp(p + move_horizontal_gamepad.Value, -1, 1);
+            return Mathf.Clamp(horizontal + move_horizontal_gamepad.Value, -1, 1);
         }
     }
     public bool isRunPressed()
     {
-        bool p = ((OneAxisInputControl)run).IsPressed;
+        bool pressed = run.IsPressed;
         // Same Win32 check as the arrows: it only turns run on, never off.
-        if ((Input.GetKey(KeyCode.LeftShift) == false) && isKeyPressed(LEFT_SHIFT_KEY)) p = true;
-        return p;
+        if (!Input.GetKey(KeyCode.LeftShift) && isKeyPressed(LEFT_SHIFT_KEY)) pressed = true;
+        return pressed;
     }
     public float moveVertical
     {
         get
         {
             // Sum and clamp as in moveHorizontal, with no Win32 check for the vertical arrows.
-            return Mathf.Clamp(((OneAxisInputControl)move_vertical).Value + move_vertical_gamepad.Value, -1, 1);
+            return Mathf.Clamp(move_vertical.Value + move_vertical_gamepad.Value, -1, 1);
         }
     }
     public Vector2 move
@@ -183,16 +183,16 @@ public class PlayerActions : PlayerActionSet
         {
             // A press or an auto-repeat counts as one step; holding left and right together gives
             // 0.
-            return (((OneAxisInputControl)gui_left).WasPressed || ((OneAxisInputControl)gui_left).WasRepeated ? -1 : 0) +
-                (((OneAxisInputControl)gui_right).WasPressed || ((OneAxisInputControl)gui_right).WasRepeated ? 1 : 0);
+            return (gui_left.WasPressed || gui_left.WasRepeated ? -1 : 0) +
+                (gui_right.WasPressed || gui_right.WasRepeated ? 1 : 0);
         }
     }
     public int gui_move_y
     {
         get
         {
-            return (((OneAxisInputControl)gui_down).WasPressed || ((OneAxisInputControl)gui_down).WasRepeated ? -1 : 0) +
-                (((OneAxisInputControl)gui_up).WasPressed || ((OneAxisInputControl)gui_up).WasRepeated ? 1 : 0);
+            return (gui_down.WasPressed || gui_down.WasRepeated ? -1 : 0) +
+                (gui_up.WasPressed || gui_up.WasRepeated ? 1 : 0);
         }
     }
 	/// <summary>
@@ -325,10 +325,10 @@ public class PlayerActions : PlayerActionSet
     /// Returns the text for the first binding that yields any; keyboard text is coloured unless
     /// skipColor or gamepad display is used. It returns an empty string for an unknown action name.
     /// </summary>
-    public string getInputName(string input, bool skipColor = false, bool forceGamepad = false)
+    public string getInputName(string actionName, bool skipColor = false, bool forceGamepad = false)
     {
         string s = string.Empty;
-        var action = GetPlayerActionByName(input);
+        var action = GetPlayerActionByName(actionName);
         if (action != null)
         {
             for (int i = 0; i < action.UnfilteredBindings.Count; i++)
@@ -359,19 +359,19 @@ public class PlayerActions : PlayerActionSet
         {
             if (binding is DeviceBindingSource)
             {
-                var sourceKey = (((DeviceBindingSource)binding).Control);
+                var sourceKey = ((DeviceBindingSource)binding).Control;
                 symbol = symbols.Find(x => x.input == sourceKey);
             }
         }
-        if (isGamepad == false && forceGamepad == false && binding is MouseBindingSource)
+        if (!isGamepad && !forceGamepad && binding is MouseBindingSource)
         {
-            var sourceKey = (((MouseBindingSource)binding).Control);
+            var sourceKey = ((MouseBindingSource)binding).Control;
             symbol = symbols.Find(x => x.mouseInput == sourceKey);
         }
-        if (isGamepad == false && forceGamepad == false && binding is KeyBindingSource)
+        if (!isGamepad && !forceGamepad && binding is KeyBindingSource)
         {
             // Only the first key of a key combination is shown.
-            var sourceKey = (((KeyBindingSource)binding).Control.GetInclude(0));
+            var sourceKey = ((KeyBindingSource)binding).Control.GetInclude(0);
             symbol = symbols.Find(x => x.keyInput == sourceKey);
         }
         if (symbol != null)
@@ -379,8 +379,7 @@ public class PlayerActions : PlayerActionSet
             var spriteId = -1;
             if (isGamepad || forceGamepad)
             {
-                var isPs4 = isPs4Gamepad;
-                spriteId =  isPs4 ? symbol.spriteIdPS4 : symbol.spriteIdXbox;
+                spriteId = isPs4Gamepad ? symbol.spriteIdPS4 : symbol.spriteIdXbox;
             }
             else
             {
@@ -391,9 +390,9 @@ public class PlayerActions : PlayerActionSet
 
             if (spriteId >= 0) return "<sprite=" + spriteId + ">";
         }
-        if (isGamepad == false && forceGamepad == false && binding is KeyBindingSource)
+        if (!isGamepad && !forceGamepad && binding is KeyBindingSource)
         {
-            var key = (((KeyBindingSource)binding).Control.GetInclude(0));
+            var key = ((KeyBindingSource)binding).Control.GetInclude(0);
 
             // Keys without a sprite fall back to their enum name in upper case, with the two Left
             // names split for display.
