@@ -130,7 +130,7 @@ public class Cutscene : MonoBehaviour
 		story.BindExternalFunction<string, string>("move", (entity, pointName) => move(entity, pointName));
 		story.BindExternalFunction<string, string>("parent", (entity, parentName) => parent(entity, parentName));
 		story.BindExternalFunction<string, string, string>("walk", (entity, target, anims) => walk(entity, target, anims));
-		story.BindExternalFunction<string, string>("goto", (roomName, entryName) => gotoRoom(roomName, entryName));
+		story.BindExternalFunction<string, string>("goto", (sceneName, roomName) => gotoRoom(sceneName, roomName));
 		story.BindExternalFunction<string>("dress", (dressName) => dress(dressName));
 		story.BindExternalFunction<string>("music", (musicName) => music(musicName));
 		story.BindExternalFunction<string>("sound", (soundName) => sound(soundName));
@@ -283,9 +283,9 @@ public class Cutscene : MonoBehaviour
 			return;
 		}
 
-		var ent2 = getEntity(entity);
-		var sprite = ent2.GetComponentInChildren<AnimatedSprite>();
-		var player = ent2.GetComponent<Player>();
+		var entityObject = getEntity(entity);
+		var sprite = entityObject.GetComponentInChildren<AnimatedSprite>();
+		var player = entityObject.GetComponent<Player>();
 
 		// The player's animation name is set even when the entity also has a sprite.
 		if (player != null)
@@ -297,22 +297,22 @@ public class Cutscene : MonoBehaviour
 			
 		if (sprite == null)
 		{
-			var anim = ent2.GetComponent<Animation>();
-			var anim2 = ent2.GetComponent<Animator>();
-			var particles = ent2.GetComponentInChildren<ParticleSystem>();
+			var anim = entityObject.GetComponent<Animation>();
+			var animator = entityObject.GetComponent<Animator>();
+			var particles = entityObject.GetComponentInChildren<ParticleSystem>();
 
-			if (anim == null && anim2 == null)
+			if (anim == null && animator == null)
 			{
 				//Check child ents too
-				anim = ent2.GetComponentInChildren<Animation>();
-				anim2 = ent2.GetComponentInChildren<Animator>();
+				anim = entityObject.GetComponentInChildren<Animation>();
+				animator = entityObject.GetComponentInChildren<Animator>();
 			}
 
 			// "A_pump" is handled before any Animation or Animator, so the container's children
 			// act as frames that A presses step through.
 			if (animationName == "A_pump")
 			{
-				pendingPumpContainer = ent2;
+				pendingPumpContainer = entityObject;
 				pumpStep = 0;
 				UpdatePumpContainer();
 			}
@@ -327,21 +327,21 @@ public class Cutscene : MonoBehaviour
 					anim.Play(animationName);
 				}
 			}
-			else if (anim2 != null)
+			else if (animator != null)
 			{
 				// "A_" means the animation is stepped by A presses. The prefix is removed before
 				// the state is played.
 				if (animationName.StartsWith("A_"))
 				{
-					pendingSteppedAnimator = anim2;
+					pendingSteppedAnimator = animator;
 					animationName = animationName.Substring(2);
-					anim2.Play(animationName, 0, 0.0f);
-					anim2.speed = 0.0f;
-					anim2.SetFloat("normalizedTime", 0.0f);
+					animator.Play(animationName, 0, 0.0f);
+					animator.speed = 0.0f;
+					animator.SetFloat("normalizedTime", 0.0f);
 				}
 				else
 				{
-					anim2.Play(animationName, 0);
+					animator.Play(animationName, 0);
 				}
 			}
 			else if (particles != null)
@@ -440,8 +440,8 @@ public class Cutscene : MonoBehaviour
 
 		if(targets.StartsWith("look:"))
 		{
-			var lookpart = targets.Split(':');
-			var lookTarget = getEntity(lookpart[1]);
+			var lookParts = targets.Split(':');
+			var lookTarget = getEntity(lookParts[1]);
 
 			var isRight = lookTarget.transform.position.x > ent.transform.position.x;
 			var entIsRight = ent.transform.localScale.x > 0.0f;
@@ -562,11 +562,11 @@ public class Cutscene : MonoBehaviour
 			}
 			else if (musicName.StartsWith("param_"))
 			{
-				var pName = musicName.Split('_')[1];
+				var paramName = musicName.Split('_')[1];
                 // Expects "param_name_value". A name that itself contains "_" would be split
                 // wrongly.
                 var value = float.Parse(musicName.Split('_')[2], CultureInfo.InvariantCulture);
-                Game.Audio.SetMusicParam(pName, (value));
+                Game.Audio.SetMusicParam(paramName, value);
 				return;
 			}
 
@@ -648,7 +648,7 @@ public class Cutscene : MonoBehaviour
 
 		// Hiding normally deactivates only the children and leaves the root active so it can still
 		// be found. An entity with no children is deactivated itself.
-		if (visible == false && ent.transform.childCount == 0)
+		if (!visible && ent.transform.childCount == 0)
 			ent.SetActive(false);
 
 	}
@@ -711,12 +711,12 @@ public class Cutscene : MonoBehaviour
 
 	private int GetChapterFromName(string questName)
 	{
-		var m = questChapterRE.Match(questName);
+		var match = questChapterRE.Match(questName);
 
 		var chapter = 1;
-		if (m.Success)
+		if (match.Success)
 		{
-			chapter = int.Parse(m.Groups[1].Value);
+			chapter = int.Parse(match.Groups[1].Value);
 		}
 
 		return chapter;

@@ -290,16 +290,16 @@ public class Dialogue : MonoBehaviour
             Game.Instance.m_Cutscene.pendingPressA = true;
         }
 
-        // A "Task: ..." line sets the task text and skips the message window; brenda marks that
+        // A "Task: ..." line sets the task text and skips the message window; isTaskLine marks that
         // case for the display branch below.
         Match match = m_NewTaskRE.Match(message);
-        bool brenda = false;
+        bool isTaskLine = false;
         if (match.Success)
         {
             Game.SaveData.task = match.Groups[1].Value;
             message = Game.SaveData.task;
             Game.UI.m_TaskUI.OnTaskReceived();
-            brenda = true;
+            isTaskLine = true;
         }
         else
         {
@@ -331,10 +331,10 @@ public class Dialogue : MonoBehaviour
         }
 
         // do we have an emote?
-        string e = m_Story.currentTags.Find(x => emoteTags.ContainsKey(x));
-        if (e != null)
+        string emoteTag = m_Story.currentTags.Find(x => emoteTags.ContainsKey(x));
+        if (emoteTag != null)
         {
-            List<string> emote = emoteTags[e];
+            List<string> emote = emoteTags[emoteTag];
             // emote[0] lists candidate entity names split by '|', tried in order; emote[1] is the
             // animator state to play on the first one found.
             var names = emote[0].Split('|');
@@ -369,7 +369,7 @@ public class Dialogue : MonoBehaviour
             message = string.Empty;
         }
 
-        if (brenda)
+        if (isTaskLine)
         {
             // do nothing.
         }

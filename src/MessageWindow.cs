@@ -1,4 +1,4 @@
-using RegExp = System.Text.RegularExpressions;
+using System.Text.RegularExpressions;
 
 using System;
 
@@ -49,12 +49,12 @@ public class MessageWindow : MonoBehaviour
 	/// chars, followed by ": "; group 2 is the rest. "Luka: Hi" gives "Luka" and "Hi"; a line
 	/// without the prefix leaves group 1 empty.
 	/// </summary>
-	private RegExp.Regex m_CharacterNameRE = new RegExp.Regex(@"^(?:((?:[^ ]{1,50} ?){1,4}): )?(.*)$");
+	private Regex m_CharacterNameRE = new Regex(@"^(?:((?:[^ ]{1,50} ?){1,4}): )?(.*)$");
 
 	/// <summary>
 	/// Text wrapped in asterisks, e.g. "*hmm*", is treated as an inner thought.
 	/// </summary>
-	private RegExp.Regex m_REthink = new RegExp.Regex(@"^\*(.+)\*$");
+	private Regex m_REthink = new Regex(@"^\*(.+)\*$");
 
 	public static bool FULL_PORTRAITS = true;
 
@@ -88,13 +88,13 @@ public class MessageWindow : MonoBehaviour
 		// Runs before parsing, so the replacement also applies inside the speaker part.
 		message = message.Replace("…", "().().().");
 
-		RegExp.Match matches = m_CharacterNameRE.Match(message);
+		Match match = m_CharacterNameRE.Match(message);
 
-		string characterName = matches.Groups[1].Value;
+		string characterName = match.Groups[1].Value;
 
 		characterName = characterName.Replace("_", " ");
 
-		message = matches.Groups[2].Value;
+		message = match.Groups[2].Value;
 
 		// A chosen option echoed back with no speaker is attributed to Tris.
 		if (string.IsNullOrEmpty(characterName) && justSelectedOption)
@@ -152,7 +152,7 @@ public class MessageWindow : MonoBehaviour
 				
 				portraitName = "Brain";
 
-				RegExp.Match thinkMatch = m_REthink.Match(message.Trim());
+				Match thinkMatch = m_REthink.Match(message.Trim());
 
 				message = thinkMatch.Groups[1].Value;
 
@@ -231,7 +231,7 @@ public class MessageWindow : MonoBehaviour
 				Sprite portrait = null;
 				// Falls back to searching every container when none is named after the portrait,
 				// taking the first match.
-				PortraitContainer portraitContainer = FullPortraits.Find( (PortraitContainer x) => x.name == portraitName );
+				PortraitContainer portraitContainer = FullPortraits.Find( x => x.name == portraitName );
 
 				if (portraitContainer != null)
 
@@ -482,11 +482,11 @@ public class MessageWindow : MonoBehaviour
 			if (m_SelectedOption != -1 && m_OptionCount > 0 && Game.Instance.smakTalk.IsInProgress)
 			{
 
-				int selectedOption = this.selectedOption;
+				int previousSelection = selectedOption;
 
-				show("Tris: " + optionsTextContent[this.selectedOption]);
+				show("Tris: " + optionsTextContent[selectedOption]);
 
-				m_SelectedOption = selectedOption;
+				m_SelectedOption = previousSelection;
 
 
 				return;

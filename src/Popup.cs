@@ -10,7 +10,7 @@ public class Popup : MonoBehaviour
 	public TMP_Text Textfield;
 	public RectTransform m_RectTransform;
 	float m_Timer;
-	float m_FadeDelay = 1f;
+	float m_FadeDuration = 1f;
 
 	/// <summary>
 	/// Call when reusing a pooled popup: full opacity and a fresh one-second timer.
@@ -18,7 +18,7 @@ public class Popup : MonoBehaviour
 	public void Reset()
 	{
 
-		m_Timer = m_FadeDelay;
+		m_Timer = m_FadeDuration;
 
 		Color color;
 		// Uses the legacy Text when assigned, otherwise the TMP field.
@@ -53,13 +53,13 @@ public class Popup : MonoBehaviour
 		if (m_Text)
 		{
 			color = m_Text.color;
-			color.a = m_Timer / m_FadeDelay;
+			color.a = m_Timer / m_FadeDuration;
 			m_Text.color = color;
 		}
 		else
 		{
 			color = Textfield.color;
-			color.a = m_Timer / m_FadeDelay;
+			color.a = m_Timer / m_FadeDuration;
 			Textfield.color = color;
 		}
 	}

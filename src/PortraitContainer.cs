@@ -20,7 +20,7 @@ public class PortraitContainer : ScriptableObject
 	public Sprite FindPortrait(string characterName, List<string> tags)
 	{
 
-		Sprite item = null;
+		Sprite sprite = null;
 
 
 
@@ -31,10 +31,10 @@ public class PortraitContainer : ScriptableObject
 		for (int i = 0; i < sprites.Count; i++)
 		{
 
-			item = sprites[i];
+			sprite = sprites[i];
 
 			// "???" skips the name filter so tags are matched against every sprite.
-			if (!item.name.StartsWith(namePrefix) && characterName != "???")
+			if (!sprite.name.StartsWith(namePrefix) && characterName != "???")
 				continue;
 
 
@@ -52,16 +52,16 @@ public class PortraitContainer : ScriptableObject
 
 				
 
-				if (item.name.ToLower().Contains("_" + tag.ToLower()))
+				if (sprite.name.ToLower().Contains("_" + tag.ToLower()))
 
-					return item;
+					return sprite;
 
 
 
 				// try cutting the underscores out
-				if (item.name.Replace("_",string.Empty).ToLower().StartsWith(tag.ToLower()))
+				if (sprite.name.Replace("_",string.Empty).ToLower().StartsWith(tag.ToLower()))
 
-					return item;
+					return sprite;
 
 			}
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using FMODUnity;
 using TMPro;
 using UnityEngine;
@@ -63,21 +64,21 @@ public class TextType : MonoBehaviour
 		{
 			StopCoroutine(m_RevealCoroutine);
 		}
-		if ((bool)m_More)
+		if (m_More)
 		{
-			m_More.SetActive(value: false);
+			m_More.SetActive(false);
 		}
 		message = message.Replace("/n", "\n");
 		m_CharactersShown = 0;
 		m_CharactersTotal = GetMessageTextLength(message);
-		string text = GetRichText(message);
+		string richText = GetRichText(message);
 		m_Pauses = new List<int>();
 		m_Alerts = new List<int>();
 		// Pauses are read from text with input names and colour tags already applied so their
 		// indices line up with visible characters.
 		parsePauses(GetRichText(message, replacePauses: false));
 		parseAlerts(message);
-		m_TMTextField.text = text;
+		m_TMTextField.text = richText;
 		ColorUtility.TryParseHtmlString(defaultColorString, out var color);
 		m_TMTextField.color = color;
 		// Starts fully hidden; RevealText raises maxVisibleCharacters from here.
@@ -91,51 +92,48 @@ public class TextType : MonoBehaviour
 		if (replacePauses)
 		{
 			// Pause markers are only removed for display; parsePauses needs them kept.
-			message = System.Text.RegularExpressions.Regex.Replace(message, "\\(\\)", string.Empty);
+			message = Regex.Replace(message, "\\(\\)", string.Empty);
 		}
-		System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex("\\[([^\\]]+)\\]");
-		message = regex.Replace(message, RegexReplaceInput);
-		System.Text.RegularExpressions.Regex regex2 = new System.Text.RegularExpressions.Regex("\\*(([a-z]+):)?([^\\*]+)\\*");
-		message = regex2.Replace(message, RegexReplaceColor);
+		Regex inputRegex = new Regex("\\[([^\\]]+)\\]");
+		message = inputRegex.Replace(message, RegexReplaceInput);
+		Regex colorRegex = new Regex("\\*(([a-z]+):)?([^\\*]+)\\*");
+		message = colorRegex.Replace(message, RegexReplaceColor);
 		return message;
 	}
 
 	private static int GetMessageTextLength(string message)
 	{
-		message = System.Text.RegularExpressions.Regex.Replace(message, "\\(\\)", string.Empty);
-		System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex("\\[([^\\]]+)\\]");
-		message = regex.Replace(message, RegexReplaceInput);
-		message = System.Text.RegularExpressions.Regex.Replace(message, "\\*(([a-z]+):)?([^\\*]+)\\*", "$3");
-		message = System.Text.RegularExpressions.Regex.Replace(message, "<sprite[^>]+>?", "=");
-		message = System.Text.RegularExpressions.Regex.Replace(message, "<[^>]+>?", string.Empty);
+		message = Regex.Replace(message, "\\(\\)", string.Empty);
+		Regex inputRegex = new Regex("\\[([^\\]]+)\\]");
+		message = inputRegex.Replace(message, RegexReplaceInput);
+		message = Regex.Replace(message, "\\*(([a-z]+):)?([^\\*]+)\\*", "$3");
+		message = Regex.Replace(message, "<sprite[^>]+>?", "=");
+		message = Regex.Replace(message, "<[^>]+>?", string.Empty);
 		return message.Length;
 	}
 
-	private static string RegexReplaceColor(System.Text.RegularExpressions.Match m)
+	private static string RegexReplaceColor(Match m)
 	{
-		string text = m.Groups[2].Value;
+		string color = m.Groups[2].Value;
 		// A span with no "name:" prefix defaults to yellow.
-		if (string.IsNullOrEmpty(text))
+		if (string.IsNullOrEmpty(color))
 		{
-			text = "yellow";
+			color = "yellow";
 		}
-		NamedColor namedColor = Colors.Find((NamedColor x) => x.name == text);
+		NamedColor namedColor = Colors.Find(x => x.name == color);
 		if (namedColor != null)
 		{
 			// Names not in Colors are passed through as a TMP colour value unchanged.
-			text = namedColor.color;
+			color = namedColor.color;
 		}
-		string text2 = $"<color={text}>{m.Groups[3].Value}</color>";
-		return text2;
+		return $"<color={color}>{m.Groups[3].Value}</color>";
 	}
 
-	private static string RegexReplaceInput(System.Text.RegularExpressions.Match m)
+	private static string RegexReplaceInput(Match m)
 	{
 
-        string msg = m.Groups[1].Value;
-        string inputName = Game.Input.getInputName(msg, false, false);
-
-        return inputName;
+        string actionName = m.Groups[1].Value;
+        return Game.Input.getInputName(actionName, false, false);
 	}
 
 	public void Stop()
@@ -174,7 +172,7 @@ public class TextType : MonoBehaviour
 					if (m_Pauses.Contains(m_CharactersShown))
 					{
 						// Repeated "()" at the same spot stack: "()()" gives 0.8 seconds.
-						pause = (float)m_Pauses.FindAll((int x) => x == m_CharactersShown).Count * 0.4f;
+						pause = m_Pauses.FindAll(x => x == m_CharactersShown).Count * 0.4f;
 						break;
 					}
 				}
@@ -196,44 +194,44 @@ public class TextType : MonoBehaviour
 	{
 		// A sprite tag counts as one visible character, so it becomes one placeholder before other
 		// tags are dropped.
-		message = System.Text.RegularExpressions.Regex.Replace(message, "<sprite[^>]+>?", "=");
-		message = System.Text.RegularExpressions.Regex.Replace(message, "<[^>]+>?", string.Empty);
+		message = Regex.Replace(message, "<sprite[^>]+>?", "=");
+		message = Regex.Replace(message, "<[^>]+>?", string.Empty);
 		m_Pauses.Clear();
 		for (int i = 0; i < 100; i++)
 		{
-			int num = message.IndexOf("()");
-			if (num < 0)
+			int pauseIndex = message.IndexOf("()");
+			if (pauseIndex < 0)
 			{
 				break;
 			}
 			// Removing each marker before the next search makes every index relative to text with
 			// the earlier markers gone.
-			message = message.Remove(num, 2);
-			m_Pauses.Add(num);
+			message = message.Remove(pauseIndex, 2);
+			m_Pauses.Add(pauseIndex);
 		}
 	}
 
 	private void parseAlerts(string message)
 	{
-		System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex("\\*(([a-z]+):)?([^\\*]+)\\*");
-		System.Text.RegularExpressions.MatchCollection matchCollection = regex.Matches(message);
-		List<string> list = new List<string>();
-		if (matchCollection.Count > 0)
+		Regex colorRegex = new Regex("\\*(([a-z]+):)?([^\\*]+)\\*");
+		MatchCollection matches = colorRegex.Matches(message);
+		List<string> yellowTexts = new List<string>();
+		if (matches.Count > 0)
 		{
-			foreach (System.Text.RegularExpressions.Match item in matchCollection)
+			foreach (Match match in matches)
 			{
 				// Only spans with an explicit "yellow:" prefix are counted; unprefixed ones, shown
 				// yellow, are not.
-				if (item.Groups[2].Value == "yellow")
+				if (match.Groups[2].Value == "yellow")
 				{
-					list.Add(item.Groups[3].Value);
+					yellowTexts.Add(match.Groups[3].Value);
 				}
 			}
 		}
 		m_Alerts.Clear();
 		// Positions are searched in the raw message, markup included, so they are approximate and
 		// -1 if not found.
-		m_Alerts.AddRange(list.ConvertAll((string x) => message.IndexOf(x)));
+		m_Alerts.AddRange(yellowTexts.ConvertAll(x => message.IndexOf(x)));
 	}
 
 	public bool shownFullText()
@@ -244,15 +242,15 @@ public class TextType : MonoBehaviour
 	public void showFullText()
 	{
 		// Skipping ahead past an unrevealed yellow span still plays its cue.
-		if (m_Alerts.Exists((int x) => x > m_CharactersShown))
+		if (m_Alerts.Exists(x => x > m_CharactersShown))
 		{
 			Game.Audio.PlaySound("effects/yellow_text");
 		}
 		m_CharactersShown = m_CharactersTotal;
 		m_TMTextField.maxVisibleCharacters = m_CharactersTotal;
-		if ((bool)m_More)
+		if (m_More)
 		{
-			m_More.SetActive(value: true);
+			m_More.SetActive(true);
 		}
 		if (m_RevealCoroutine != null)
 		{
@@ -263,13 +261,13 @@ public class TextType : MonoBehaviour
 
 	public bool CanBeScrubbed()
 	{
-		return timeDisplayed > 1f;
+		return timeDisplayed > TimeToScrub;
 	}
 
 	private void Update()
 	{
 		timeDisplayed += Time.deltaTime;
-		if ((bool)m_More)
+		if (m_More)
 		{
 			// The "more" marker waits until the text is complete and has been up for longer than
 			// one second.
@@ -281,7 +279,7 @@ public class Tooltip : MonoBehaviour
 {
     void Start()
     {
-        TMPro.TMP_Text textMP = this.GetComponent<TMPro.TMP_Text>();
+        TMP_Text textMP = GetComponent<TMP_Text>();
 
         if (textMP != null)
         {
