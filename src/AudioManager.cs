@@ -43,7 +43,7 @@ public class AudioManager : MonoBehaviour
     private void SetBusVolume(string busName, float volume)
     {
         FMOD.Studio.Bus bus = RuntimeManager.GetBus(busName);
-        // Option volumes are 0 to 100; FMOD expects 0 to 1, so 80 becomes 0.8.
+        // Option volumes are 0 to 200 (100 is full); FMOD expects 0 to 1, so 80 becomes 0.8.
         bus.setVolume(volume / 100f);
     }
 
@@ -137,9 +137,9 @@ public class AudioManager : MonoBehaviour
             // A new track drops any fade in progress and takes its starting volume as the base.
             PendingMusicVolume = -1;
 
-            float v, f;
-            musicEvent.getVolume(out v, out f);
-            musicVolume = v;
+            float volume, finalVolume;
+            musicEvent.getVolume(out volume, out finalVolume);
+            musicVolume = volume;
         }
         pendingMusic = null;
 
@@ -158,22 +158,22 @@ public class AudioManager : MonoBehaviour
                 musicEvent.setPitch(musicPitch);
             }
 
-            float musicV = MUSIC_ON ? musicVolume : 0;
+            float targetVolume = MUSIC_ON ? musicVolume : 0;
 
             if (MUSIC_ON && PendingMusicVolume >= 0)
             {
-                float v, f;
-                musicEvent.getVolume(out v, out f);
+                float currentVolume, currentFinalVolume;
+                musicEvent.getVolume(out currentVolume, out currentFinalVolume);
                 // Fades at 0.25 volume per second, so a full 1 to 0 fade takes 4 seconds.
-                musicV = Mathf.MoveTowards(v, PendingMusicVolume, Time.deltaTime * 0.25f);
+                targetVolume = Mathf.MoveTowards(currentVolume, PendingMusicVolume, Time.deltaTime * 0.25f);
             }
 
             float volume, finalvolume;
             musicEvent.getVolume(out volume, out finalvolume);
 
-            if (musicV != volume)
+            if (targetVolume != volume)
             {
-                musicEvent.setVolume(musicV);
+                musicEvent.setVolume(targetVolume);
             }
         }
 

@@ -24,22 +24,21 @@ public class CameraController : MonoBehaviour
 
     public bool wobble { get; set; }
 
-    public void Follow(Transform follow, float speed)
+    public void Follow(Transform target, float speed)
     {
         m_FollowSpeed = speed;
-        m_Followed = follow;
+        m_Followed = target;
     }
 
-    public void MoveTo(Transform cameraPosition)
+    public void MoveTo(Transform target)
     {
-        MoveTo(cameraPosition.position);
+        MoveTo(target.position);
     }
 
     public bool isPanInProgress()
     {
         // A pan counts as in progress while the camera is at least 1 unit from its clamped target.
-        bool panInProgress = (m_Followed != null) && Vector2.Distance(m_CameraPosition, m_TargetPosition) >= 1f;
-        return panInProgress;
+        return (m_Followed != null) && Vector2.Distance(m_CameraPosition, m_TargetPosition) >= 1f;
     }
 
     public void shake(float duration = 0)
@@ -104,8 +103,7 @@ public class CameraController : MonoBehaviour
             // second, in effect a snap.
             float speed = m_FollowSpeed * 80;
 
-            Vector2 prevFollowPos = ((Transform)m_Followed).transform.position;
-            m_TargetPosition = applyLimits(((Transform)m_Followed).transform.position);
+            m_TargetPosition = applyLimits(m_Followed.position);
 
             Vector2 cameraPos = Vector2.MoveTowards(m_CameraPosition, m_TargetPosition, Time.deltaTime * speed);
 
@@ -135,18 +133,18 @@ public class CameraController : MonoBehaviour
     }
 
 
-    float limitCameraCoord(float v, float screenSize, float limitMin, float limitMax)
+    float limitCameraCoord(float coord, float screenSize, float limitMin, float limitMax)
     {
         // A room narrower than the view centres the camera; otherwise the view edges are kept
         // inside the room.
         if (limitMax - limitMin < screenSize)
         {
-            v = (limitMax + limitMin) / 2f;
+            coord = (limitMax + limitMin) / 2f;
         }
         else
         {
-            v = Mathf.Clamp(v, limitMin + (screenSize / 2f), limitMax - (screenSize / 2f));
+            coord = Mathf.Clamp(coord, limitMin + (screenSize / 2f), limitMax - (screenSize / 2f));
         }
-        return v;
+        return coord;
     }
 }

@@ -31,10 +31,10 @@ public class OptionsMenu : MonoBehaviour
 
 	System.Action OnClosed;
 
-	public void Show(System.Action OnClosed)
+	public void Show(System.Action onClosed)
 	{
 
-		this.OnClosed = OnClosed;
+		OnClosed = onClosed;
 
 		gameObject.SetActive(true);
 

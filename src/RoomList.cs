@@ -123,7 +123,7 @@ public class RoomList : MonoBehaviour
         Game.Instance.m_Player.transform.position = new Vector3(portal.transform.position.x, portal.transform.position.y, Game.Instance.m_Player.transform.position.z);
         Debug.Log(name + " moving player to  " + portal.transform.position);
         Game.Instance.m_Player.UpdateDepth();
-        bool leftSide = true;
+        bool faceDown = true;
         BoxCollider2D doorTrigger = portal.GetComponent<BoxCollider2D>();
 
         // A trigger offset mostly downward (|y| greater than |x| with y negative) counts as a
@@ -134,12 +134,12 @@ public class RoomList : MonoBehaviour
             {
                 if (Mathf.Abs(doorTrigger.offset.y) > Mathf.Abs(doorTrigger.offset.x))
                 {
-                    leftSide = false;
+                    faceDown = false;
                 }
             }
         }
         
-        Game.Instance.m_Player.LeftDoor(leftSide);
+        Game.Instance.m_Player.LeftDoor(faceDown);
 
         // Snap first so the camera does not pan across the room, then follow at a speed high
         // enough to keep up at once.
@@ -170,23 +170,23 @@ public class RoomList : MonoBehaviour
         if (Loading.PendingStoryPointLoad != null)
         {
             // Activate story point
-            Settings.StoryPoint sp = Loading.PendingStoryPointLoad;
+            Settings.StoryPoint storyPoint = Loading.PendingStoryPointLoad;
 
             // questKnot is "quest" or "quest/knot"; the knot is optional.
-            string[] cutsceneParts = sp.questKnot.Split('/');
+            string[] questKnotParts = storyPoint.questKnot.Split('/');
 
-            string quest = cutsceneParts[0];
+            string quest = questKnotParts[0];
             string knot = null;
-            if (cutsceneParts.Length > 1)
+            if (questKnotParts.Length > 1)
             {
-                knot = cutsceneParts[1];
+                knot = questKnotParts[1];
             }
 
             Loading.PendingStoryPointLoad = null;
 
             Dialogue.SetSaveLoad(true);
 
-            Debug.Log("STORYPOINT START " + sp.questKnot);
+            Debug.Log("STORYPOINT START " + storyPoint.questKnot);
             if (!string.IsNullOrEmpty(quest))
             {
                 Game.cutscene.startQuest(quest, knot, true);

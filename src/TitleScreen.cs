@@ -64,9 +64,9 @@ public class TitleScreen : MonoBehaviour
 
         m_Animation.PlayQueued(TrainRideAnimation.name);
 
-        foreach (AnimationClip logoAn in GameLogoAnimations)
+        foreach (AnimationClip logoAnimation in GameLogoAnimations)
         {
-            m_Animation.PlayQueued(logoAn.name);
+            m_Animation.PlayQueued(logoAnimation.name);
         }
 
         Game.UI.m_Effects.FadeFromBlack(null, 3f);

@@ -18,14 +18,14 @@ public static class Utils
         return clone;
     }
 
-    public static T randomItem<T>(this T[] a)
+    public static T randomItem<T>(this T[] items)
     {
-        return a[Random.Range(0, a.Length)];
+        return items[Random.Range(0, items.Length)];
     }
 
-    public static T randomItem<T>(this List<T> a)
+    public static T randomItem<T>(this List<T> items)
     {
-        return a[Random.Range(0, a.Count)];
+        return items[Random.Range(0, items.Count)];
     }
 
     /// <summary>
