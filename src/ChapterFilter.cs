@@ -41,11 +41,11 @@ public class ChapterFilter : MonoBehaviour {
                 // parse as an int.
                 if (knot.Contains(":"))
                 {
-                    string[] spt = knot.Split(':');
-                    int chap = int.Parse(spt[0]);
+                    string[] parts = knot.Split(':');
+                    int chap = int.Parse(parts[0]);
                     if (chap != chapter)
                         continue;
-                    knot = spt[1];
+                    knot = parts[1];
                 }
                 // A leading "!" inverts the rule, and every "!" in it is removed. Alternatives
                 // split by "|" pass if any of them was visited.
@@ -53,16 +53,16 @@ public class ChapterFilter : MonoBehaviour {
                 knot = knot.Replace("!", string.Empty);
 
                 string[] knots = knot.Split('|');                
-                bool allMatch = false;
+                bool anyVisited = false;
                 for (int i=0; i<knots.Length;i++) {
                     if (Game.cutscene.KnotVisited(knots[i])) {                        
-                        allMatch = true;
+                        anyVisited = true;
                         break;
                     }                    
                 }
                 // A plain rule fails when no alternative was visited; a negated rule fails when
                 // one was, and that hides the content.
-                if (allMatch == negate)
+                if (anyVisited == negate)
                 {
                     show = false;
                     break;

@@ -46,7 +46,7 @@ public class Elevator : MonoBehaviour {
 
 		// Waits for both the animation and any dialogue started by m_OnTriggered before moving the
 		// player through m_Trigger.
-		if(m_PendingTrigger && m_Animation.isPlaying == false && Game.Instance.m_Cutscene.currentDialogue == null) {
+		if(m_PendingTrigger && !m_Animation.isPlaying && Game.Instance.m_Cutscene.currentDialogue == null) {
 
 			m_PendingTrigger = false;
 

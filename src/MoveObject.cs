@@ -179,9 +179,9 @@ public class MoveObject : MonoBehaviour
         bool shouldFaceRight = target.position.x > transform.position.x;
         if (currentFacingRight != shouldFaceRight)
         {
-            Vector3 faceRightScale = transform.localScale;
-            faceRightScale.x = Mathf.Abs(faceRightScale.x) * (shouldFaceRight ? 1 : -1);
-            transform.localScale = faceRightScale;
+            Vector3 scale = transform.localScale;
+            scale.x = Mathf.Abs(scale.x) * (shouldFaceRight ? 1 : -1);
+            transform.localScale = scale;
         }
     }
 

@@ -56,12 +56,12 @@ public class NPCSpawner : MonoBehaviour
     private void Spawn(BoxCollider2D spawnZone)
     {
         bool isLeft = UnityEngine.Random.value > 0.5f;
-        bool spawnBothSides = true;
+        bool scatterAcrossZone = true;
         bool waitOnSpawn = true;
         // Respawns enter at one side zone on its x centre and wait 2 to 4 seconds first.
         if (spawnZone == null)
         {
-            spawnBothSides = false;
+            scatterAcrossZone = false;
             spawnZone = isLeft ? m_SpawnZoneLeft : m_SpawnZoneRight;
         }
         else
@@ -69,14 +69,14 @@ public class NPCSpawner : MonoBehaviour
             waitOnSpawn = false;
         }
         // Throws if the queue is empty, so there must be more prefabs than live NPCs.
-        GameObject randomPrefab = m_PrefabsNotSpawned[0];
-        m_PrefabsNotSpawned.Remove(randomPrefab);
-        GameObject randomInstance = GameObject.Instantiate(randomPrefab);
-        randomInstance.name = randomPrefab.name;
-        randomInstance.transform.position = new Vector3(spawnZone.transform.position.x + (spawnBothSides ? UnityEngine.Random.Range(-1.0f, 1.0f) * (spawnZone.size.x / 2.0f) : 0),
+        GameObject nextPrefab = m_PrefabsNotSpawned[0];
+        m_PrefabsNotSpawned.Remove(nextPrefab);
+        GameObject spawned = GameObject.Instantiate(nextPrefab);
+        spawned.name = nextPrefab.name;
+        spawned.transform.position = new Vector3(spawnZone.transform.position.x + (scatterAcrossZone ? UnityEngine.Random.Range(-1.0f, 1.0f) * (spawnZone.size.x / 2.0f) : 0),
             spawnZone.transform.position.y + UnityEngine.Random.Range(-1.0f, 1.0f) * (spawnZone.size.y / 2.0f), spawnZone.transform.position.z);
-        randomInstance.transform.SetParent(transform);
-        NPC npc = randomInstance.GetComponent<NPC>();
+        spawned.transform.SetParent(transform);
+        NPC npc = spawned.GetComponent<NPC>();
         npc.Spawn(isLeft ? 1 : -1, waitOnSpawn);
     }
 

@@ -22,7 +22,7 @@ public class QuestEdgeTrigger : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        bool was = playerAbove;
+        bool wasAbove = playerAbove;
         
         // Crossings in the first second are ignored, but playerAbove is still tracked, so the
         // state is current when the timer reaches 0.
@@ -33,7 +33,7 @@ public class QuestEdgeTrigger : MonoBehaviour
         {
             if (Mathf.Abs(Game.player.transform.position.x - transform.position.x) < Width)
             {
-                if (was != playerAbove)
+                if (wasAbove != playerAbove)
                 {
                     if (!string.IsNullOrEmpty(Trigger))
                     {

@@ -24,7 +24,7 @@ public class RoomTrigger : MonoBehaviour {
 		if (collider.name == "Player") {
 			if (m_Active >= 0 || !SafetyDelay) {
 				// Entries during a fade are ignored so a transition cannot start twice.
-				if (Game.UI.m_Effects.isFading == false) {
+				if (!Game.UI.m_Effects.isFading) {
 					Trigger();
 				}
 			}

@@ -48,7 +48,7 @@ public class SpriteGhosting : MonoBehaviour
 		List<SpriteRenderer> deadGhosts = new List<SpriteRenderer>();
 		for (int i=0; i<ghosts.Count; i++){
 			
-			if (ghosts[i]==null || ghosts[i]==null)
+			if (ghosts[i]==null)
 				continue;
 
 			color = ghosts[i].color;
@@ -82,9 +82,9 @@ public class SpriteGhosting : MonoBehaviour
 
 		spawnCount++;
 
-		GameObject obj = new GameObject(name + "_" + spawnCount.ToString());
+		GameObject ghost = new GameObject(name + "_" + spawnCount.ToString());
 
-		SpriteRenderer renderer = obj.AddComponent<SpriteRenderer>();
+		SpriteRenderer renderer = ghost.AddComponent<SpriteRenderer>();
 
 		renderer.sprite = spriteRenderer.sprite;
 
@@ -92,13 +92,13 @@ public class SpriteGhosting : MonoBehaviour
 
 		// Parented first to take this object's position, then detached keeping its world pose so
 		// it stays in place.
-		obj.transform.SetParent(transform);
+		ghost.transform.SetParent(transform);
 
-		obj.transform.localPosition = Vector3.zero;
+		ghost.transform.localPosition = Vector3.zero;
 
-		obj.transform.localScale = Vector3.one;
+		ghost.transform.localScale = Vector3.one;
 
-		obj.transform.SetParent(null, true);
+		ghost.transform.SetParent(null, true);
 
 
 
@@ -112,7 +112,7 @@ public class SpriteGhosting : MonoBehaviour
 
 		// Also destroyed by timer in case fading has not finished; destroyed entries are skipped
 		// above.
-		Destroy(obj, life);
+		Destroy(ghost, life);
 		
 		ghosts.Add (renderer);
 

@@ -20,7 +20,7 @@ public class TransitionRow : MonoBehaviour
 
   void Start()
   {
-    // Creates one more tile than sprites plus ten spares so the row still covers the view while it
+    // Creates ten tiles more than there are sprites so the row still covers the view while it
     // scrolls.
     this.tiles = new PoolGameObjects<SpriteRenderer>(TilePrefab.GetComponent<SpriteRenderer>());
     this.origin = this.transform.position;

@@ -21,7 +21,7 @@ public class TransitionWall : MonoBehaviour
       row.gameObject.SetActive(true);
       // Each row is offset diagonally from the last; alternating rows scroll in opposite
       // directions.
-      row.transform.localPosition = (float)(i) * this.rowOffset;
+      row.transform.localPosition = i * this.rowOffset;
       row.rowIndex = i % 2;
       row.scrollDirection = ((i % 2) == 0) ? 1 : -1;  
     }

@@ -14,13 +14,13 @@ public class UIModalWindow : MonoBehaviour
   private System.Action OnYes;
   private System.Action OnNo;
 
-  public void Show(string message, System.Action YesCallback = null, System.Action NoCallback = null)
+  public void Show(string message, System.Action yesCallback = null, System.Action noCallback = null)
   {
     this.Content.SetActive(true);
 
     this.MessageLabel.text = message;
-    this.OnYes = YesCallback;
-    this.OnNo = NoCallback;
+    this.OnYes = yesCallback;
+    this.OnNo = noCallback;
 
     // Clears input so the press that opened the dialog does not answer it straight away.
     Game.Input.ClearInputState();

@@ -27,8 +27,7 @@ public class UpdateDepth : MonoBehaviour
     {
       // Lower sprites draw on top: y = 12.4 with Offset 0 gives sorting order -12; Offset moves
       // the line used for sorting.
-      var result = (int)(-Mathf.RoundToInt(this.transform.position.y + Offset));
-      m_SpriteRenderer.sortingOrder = result;
+      m_SpriteRenderer.sortingOrder = -Mathf.RoundToInt(this.transform.position.y + Offset);
     }
   }
 
